@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+
+/// <summary>
+/// Builds the players at startup and each frame halts avatars or controlled SWATs when the left
+/// stick is centred.
+/// </summary>
+public class PlayerManager : Singleton<PlayerManager> {
+
+    public int numberOfPlayers;
+    public GameObject playerPreFab;
+
+    [HideInInspector]
+    public List<Player> players;
+
+    public int numberOfChevronTris;
+    public float chevronOutsideRadius;
+    public float chevronInsideRadius;
+
+    public float chevronPointerDistanceAway;
+    public float chevronPointerHeight;
+    public int chevronPointerWidth;
+
+    public float chevronTimeToSwap;
+    
+    // Bullet
+    public float timeBetweenFiring;
+    public float delayBetweenFiring;
+    public GameObject bulletPrefab;
+
+    public Sprite GUIFemaleSelected;
+    public Sprite GUIFemaleExtracted;
+    public Sprite GUIFemaleDead;
+    public Sprite GUIFemaleUnselected;
+
+    public Sprite GUIMaleSelected;
+    public Sprite GUIMaleExtracted;
+    public Sprite GUIMaleDead;
+    public Sprite GUIMaleUnselected;
+
+    public GameObject SkullNCrossbones;
+
+    // Revenge bullets
+    public GameObject Revenge;
+    public float revengeScaleTime;
+    public float revengeFadeTime;
+    public float revengeScaler;
+    public float revengeShakeScale;
+
+    void Awake() {
+        IsPersistent = false;
+        players = new List<Player>();
+        // Player numbers start at 1, not 0.
+        for (int i = 1; i <= numberOfPlayers; i++) {
+            players.Add(new Player(i));
+        }
+    }
+
+    void Update() {
+        players.ForEach((player) => {
+            if (player.selectedAvatar.playerState != PlayerAvatar.PlayerState.DEAD) {
+                player.UpdateCooldown(Time.deltaTime);
+
+                // Reads the stick with no controller given, so any pad at rest stops every
+                // player's avatar.
+                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY) == 0) {
+                    player.selectedAvatar.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    player.selectedAvatar.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+                }
+                player.ResetMovement();
+            }
+
+            // A player controlling a SWAT gets a second cooldown tick in the same frame when their
+            // avatar is also alive.
+            if (player.controlledSWAT != null) {
+                player.UpdateCooldown(Time.deltaTime);
+
+                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY) == 0) {
+                    player.controlledSWAT.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    player.controlledSWAT.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+                }
+                player.ResetMovement();
+            }
+        });
+    }
+
+    void FixedUpdate() {
+    }
+}
