@@ -193,6 +193,7 @@ public class PlayerAvatar : MonoBehaviour {
         COLLECTING,
         DEAD,
         ESCAPING,
-        IDLE
+        IDLE,
+        ALIVE
     }
 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static partial class Scenes
+{
+    private static void Level(bool tutorial) { Common(); }
+}
