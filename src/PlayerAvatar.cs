@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -186,7 +187,27 @@ public class PlayerAvatar : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Fades the hat out over deathSpriteFadeTime, the way HealthBar fades the skull.
+    /// </summary>
     public void FadeHat() {
+        StartCoroutine(_FadeHat(deathSpriteFadeTime));
+    }
+
+    IEnumerator _FadeHat(float duration) {
+        float elapsed = 0.0f;
+        Renderer hatRenderer = hat.GetComponent<Renderer>();
+        while (elapsed < duration) {
+            elapsed = Mathf.MoveTowards(elapsed, duration, Time.deltaTime);
+            Color color = hatRenderer.material.color;
+            color.a = 1.0f - Ease.QUINT_IN(elapsed / duration);
+            hatRenderer.material.color = color;
+            yield return null;
+        }
+
+        Color colorEnd = hatRenderer.material.color;
+        colorEnd.a = 0.0f;
+        hatRenderer.material.color = colorEnd;
     }
 
     public enum PlayerState {

@@ -99,5 +99,7 @@ public class VaultSWATChecker : MonoBehaviour
 		}
 		// It faces the look-at point at height zero, turning only around Y.
 		turretingSWAT.transform.LookAt(new Vector3(_lookAtPoint.position.x, 0.0f, _lookAtPoint.position.z));
+		// The vault is held now; hovering AI officers halt (SWATAvatar._VaultIsSecure).
+		_eventManager.NamedEventOccurred("VAULT_SECURE");
 	}
 }
