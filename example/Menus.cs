@@ -1,9 +1,116 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    private static void MainMenu() { Common(); }
-    private static void InstructionsMenu() { Common(); }
-    private static void EndMenu() { Common(); }
-    private static void RoundMenu() { Common(); }
+    /// <summary>
+    /// MainMenu1: New Game and Exit buttons, the pad menu's panels (instructions and skip icon hidden), menu music
+    /// and the clock.
+    /// </summary>
+    private static void MainMenu()
+    {
+        Common();
+        GameObject main = Make("Main Menu");
+        GameObject instructions = Make("Instructions Panel");
+        instructions.SetActive(false);
+        GameObject skip = Make("Skip Icon", instructions.transform);
+        skip.SetActive(false);
+
+        var menu = Make("MainMenuManager").AddComponent<MainMenuManager>();
+        Button newGame = Make("New Game", main.transform).AddComponent<Button>();
+        Button exit = Make("Exit", main.transform).AddComponent<Button>();
+        newGame.onClick.AddListener(menu.NewGame);
+        exit.onClick.AddListener(menu.Exit);
+        menu.MenuItems = new[] { newGame, exit };
+
+        var pad = Make("MenuControllerHandler").AddComponent<MenuControllerHandler>();
+        pad.mainMenuObject = main;
+        pad.instructionsMenuObject = instructions;
+        pad.canSkipIcon = skip;
+        pad.pauseBeforeSkipEnable = 2f;
+        pad.pauseBeforeLoadLevel = 0.25f;
+
+        Make("MenuMusic").AddComponent<MenuMusic>();
+        Text clock = MakeText("Clock");
+        clock.gameObject.AddComponent<DateTimeManager>().displayText = clock;
+    }
+
+    /// <summary>InstructionsMenu1: the skip prompt shows after waitTime.</summary>
+    private static void InstructionsMenu()
+    {
+        Common();
+        GameObject prompt = Make("Skip Prompt");
+        prompt.SetActive(false);
+        var manager = Make("InstructionMenuManager").AddComponent<InstructionMenuManager>();
+        manager.skipUIElement = prompt;
+        manager.waitTime = 3f;
+    }
+
+    /// <summary>
+    /// EndMenu1: per player kills, SWAT kills and money texts, crown and three awards (hidden until earned). The
+    /// GameStats comes over from the round; started on its own, the scene makes an empty one.
+    /// </summary>
+    private static void EndMenu()
+    {
+        Common();
+        if (GameObject.FindGameObjectWithTag("GameStats") == null)
+            new GameObject("GameStats") { tag = "GameStats" }.AddComponent<GameStats>();
+
+        var end = Make("EndMenuManager").AddComponent<EndMenuManager>();
+        end.timeBeforeButtons = 2f;
+        end.p1KillsText = MakeText("P1 Kills");
+        end.p1SWATKillsText = MakeText("P1 SWAT Kills");
+        end.p1MoneyText = MakeText("P1 Money");
+        end.p1CrownImage = Award("P1 Crown");
+        end.p1CapatalistAweard = Award("P1 Capitalist");
+        end.p1BetrayerAweard = Award("P1 Betrayer");
+        end.p1DefenderAweard = Award("P1 Defender");
+        end.p2KillsText = MakeText("P2 Kills");
+        end.p2SWATKillsText = MakeText("P2 SWAT Kills");
+        end.p2MoneyText = MakeText("P2 Money");
+        end.p2CrownImage = Award("P2 Crown");
+        end.p2CapatalistAweard = Award("P2 Capitalist");
+        end.p2BetrayerAweard = Award("P2 Betrayer");
+        end.p2DefenderAweard = Award("P2 Defender");
+        end.p3KillsText = MakeText("P3 Kills");
+        end.p3SWATKillsText = MakeText("P3 SWAT Kills");
+        end.p3MoneyText = MakeText("P3 Money");
+        end.p3CrownImage = Award("P3 Crown");
+        end.p3CapatalistAweard = Award("P3 Capitalist");
+        end.p3BetrayerAweard = Award("P3 Betrayer");
+        end.p3DefenderAweard = Award("P3 Defender");
+        end.p4KillsText = MakeText("P4 Kills");
+        end.p4SWATKillsText = MakeText("P4 SWAT Kills");
+        end.p4MoneyText = MakeText("P4 Money");
+        end.p4CrownImage = Award("P4 Crown");
+        end.p4CapatalistAweard = Award("P4 Capitalist");
+        end.p4BetrayerAweard = Award("P4 Betrayer");
+        end.p4DefenderAweard = Award("P4 Defender");
+    }
+
+    /// <summary>RoundMenu (reached as SCENE): money texts, Back to menu (first) and Exit buttons.</summary>
+    private static void RoundMenu()
+    {
+        Common();
+        var menu = Make("RoundMenuManager").AddComponent<RoundMenuManager>();
+        Button back = Make("Back to menu").AddComponent<Button>();
+        Button exit = Make("Exit").AddComponent<Button>();
+        back.onClick.AddListener(menu.BackToMenu);
+        exit.onClick.AddListener(Application.Quit);
+        menu.MenuItems = new[] { back, exit };
+        menu.player1text = MakeText("P1 Money");
+        menu.player2text = MakeText("P2 Money");
+        menu.player3text = MakeText("P3 Money");
+        menu.player4text = MakeText("P4 Money");
+        menu.p1Money = 12;
+        menu.p2Money = 5;
+        menu.p4Money = 8;
+    }
+
+    private static GameObject Award(string name)
+    {
+        GameObject go = Make(name);
+        go.SetActive(false);
+        return go;
+    }
 }

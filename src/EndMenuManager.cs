@@ -400,10 +400,13 @@ public class EndMenuManager : MonoBehaviour {
 				p2CapatalistAweard.SetActive(true);
 				p3CapatalistAweard.SetActive(true);
 				p4CapatalistAweard.SetActive(true);
+				p1CrownImage.SetActive(true);
+				p2CrownImage.SetActive(true);
+				p3CrownImage.SetActive(true);
+				p4CrownImage.SetActive(true);
 			}
 			
-			// The crown always goes with the Capitalist award, except in a four-way tie, where the
-			// all-equal block above gives all four awards but no crowns.
+			// The crown always goes with the Capitalist award, in a four-way tie too.
 			if(HighPlayer == 0 || secondPlayer == 0 || highestPlayer == 0)
 			{
 				p1CapatalistAweard.SetActive(true);

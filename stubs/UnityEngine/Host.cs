@@ -152,6 +152,12 @@ namespace UnityEngine
             return _objects;
         }
 
+        /// <summary>The live scene objects, active or not (a copy, for the host program).</summary>
+        public static IEnumerable<GameObject> Objects
+        {
+            get { return _objects.ToArray(); }
+        }
+
         /// <summary>Components of type T on active scene objects, whatever their enabled state.</summary>
         internal static List<T> Live<T>() where T : Component
         {
