@@ -141,6 +141,9 @@ public class SWATAvatar : MonoBehaviour
 				}
 			}
 
+			// Marked dead, so VaultSWATChecker drops this officer and no longer keeps it as the turret.
+			_alive = false;
+
 			// Must run before the components are disabled so the wave count drops exactly once per
 			// hit; the colliders are disabled below to prevent repeat hits.
 			_waveManager.SWATKilled();
