@@ -192,11 +192,19 @@ namespace UnityEngine
                 if (StillLive(pair.a)) Host.Send(pair.a.gameObject, "OnTriggerExit", pair.b);
                 if (StillLive(pair.b)) Host.Send(pair.b.gameObject, "OnTriggerExit", pair.a);
             }
+            // A collider that an earlier pair's callbacks in this step disabled (or whose object they
+            // deactivated) gets no more enters; the pair is dropped so no exit follows either.
             foreach (Pair pair in entered)
             {
+                if (!StillOn(pair)) { s_overlapping.Remove(pair); s_order.Remove(pair); continue; }
                 Host.Send(pair.a.gameObject, "OnTriggerEnter", pair.b);
                 Host.Send(pair.b.gameObject, "OnTriggerEnter", pair.a);
             }
+        }
+
+        static bool StillOn(Pair pair)
+        {
+            return StillLive(pair.a) && pair.a.enabled && StillLive(pair.b) && pair.b.enabled;
         }
 
         static bool StillLive(Collider c)
