@@ -8,18 +8,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Rigidbody body = t.GetComponent<Rigidbody>();
-                    if (body != null) return body;
-                }
-                return null;
-            }
-        }
 
         public Bounds bounds
         {

@@ -57,8 +57,6 @@ namespace UnityEngine
                     Host.Send(this, value ? "OnEnable" : "OnDisable", null);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 
     public class YieldInstruction

@@ -70,10 +70,6 @@ namespace UnityEngine
             get { return (Touch[])_touches.Clone(); }
         }
 
-        public static int touchCount
-        {
-            get { return _touches.Length; }
-        }
 
         // Host setters.
         public static void SetKey(KeyCode key, bool down)

@@ -68,8 +68,6 @@ namespace UnityEngine
 
         public void Resume() { _stopped = false; }
 
-        public void ResetPath() { _hasPath = false; }
-
         bool Moving()
         {
             return enabled && !_stopped && _hasPath && gameObject.activeInHierarchy;

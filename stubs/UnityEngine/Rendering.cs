@@ -128,13 +128,6 @@ namespace UnityEngine
             _pixels[y * width + x] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (_pixels == null || width <= 0 || height <= 0) return new Color(0f, 0f, 0f, 0f);
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-            return _pixels[y * width + x];
-        }
 
         public void Apply() { }
     }
@@ -192,6 +185,5 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 }

@@ -6,9 +6,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        Impulse = 1
     }
 
     public class Rigidbody : Component
@@ -23,29 +21,11 @@ namespace UnityEngine
         internal bool hasPendingMove;
         internal Vector3 pendingMove;
 
+        // Impulse adds force / mass to the velocity; Force does so over one physics step.
         public void AddForce(Vector3 force, ForceMode mode)
         {
             float m = Math.Max(mass, 1e-7f);
-            switch (mode)
-            {
-                case ForceMode.Impulse:
-                    velocity = velocity + force / m;
-                    break;
-                case ForceMode.Force:
-                    velocity = velocity + force * (Time.fixedDeltaTime / m);
-                    break;
-                case ForceMode.Acceleration:
-                    velocity = velocity + force * Time.fixedDeltaTime;
-                    break;
-                case ForceMode.VelocityChange:
-                    velocity = velocity + force;
-                    break;
-            }
-        }
-
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
+            velocity = velocity + force * ((mode == ForceMode.Impulse ? 1f : Time.fixedDeltaTime) / m);
         }
 
         // Applied at the next physics step, in place of that step's move by velocity.

@@ -15,10 +15,6 @@ namespace UnityEngine.Events
             if (call != null) _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
 
         public void Invoke()
         {

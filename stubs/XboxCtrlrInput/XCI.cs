@@ -55,24 +55,9 @@ namespace XboxCtrlrInput
             return IsPluggedIn(controllerNumber) ? _axes[controllerNumber, (int)axis] : 0f;
         }
 
-        public static float GetAxis(XboxAxis axis, XboxController controller)
-        {
-            return GetAxis(axis, (int)controller);
-        }
-
-        public static bool GetButton(XboxButton button)
-        {
-            return AnyPad(button, Held);
-        }
-
         public static bool GetButton(XboxButton button, int controllerNumber)
         {
             return OnPad(button, controllerNumber, Held);
-        }
-
-        public static bool GetButton(XboxButton button, XboxController controller)
-        {
-            return GetButton(button, (int)controller);
         }
 
         // Down and Up are true only on the frame the button's state changed.
@@ -91,19 +76,9 @@ namespace XboxCtrlrInput
             return GetButtonDown(button, (int)controller);
         }
 
-        public static bool GetButtonUp(XboxButton button)
-        {
-            return AnyPad(button, Up);
-        }
-
         public static bool GetButtonUp(XboxButton button, int controllerNumber)
         {
             return OnPad(button, controllerNumber, Up);
-        }
-
-        public static bool GetButtonUp(XboxButton button, XboxController controller)
-        {
-            return GetButtonUp(button, (int)controller);
         }
 
         // Host setters.
