@@ -32,6 +32,8 @@ public static class World
     {
         int frames = (int)Math.Round(seconds / Time.deltaTime);
         for (int i = 0; i < frames; i++) Host.Step();
+        // Unity logs a script's exception and goes on; here it fails the test.
+        Assert.Empty(Host.errors);
     }
 
     public static string Printed { get { return Output.ToString(); } }
