@@ -7,7 +7,10 @@ using UnityEngine.UI;
 /// Layout, seen from the camera in the south: the vault in the middle; the players' first avatars in a column
 /// at x = -8 and their second avatars in a column at x = 8, players 1 to 4 from south (z = -6) to north (z = 6),
 /// all facing north, so a shot from player n's avatar flies at player n+1's avatar in the same column.
-/// SWAT officers come in from the north, the extraction points are in the corners.
+/// SWAT officers come in from the north, the extraction points are in the corners. Cover: a wall on each flank
+/// (x = -17 and 17, z from -10 to 17), clear of the sight lines from the spawn points to the columns; an avatar
+/// that walks out behind one (to x = -26 or 26, more than an officer's hovering distance beyond it) is out of
+/// sight of the spawn points, the officers' ways to the waypoints and the vault, and the vault itself.
 /// Components are added in the order their Awake needs: EventManager and PlayerManager before the avatars,
 /// an avatar's HealthBar before its PlayerAvatar.
 /// </summary>
@@ -71,8 +74,7 @@ public static partial class Scenes
 
         RoundManager round = new GameObject("RoundManager") { tag = "RoundManager" }.AddComponent<RoundManager>();
         round.isTutorialLevel = tutorial;
-        round.gameMenu = Make("Game Menu");
-        round.gameMenu.SetActive(false);
+        round.gameMenu = MakeHidden("Game Menu");
         round.timerText = MakeText("Timer Text");
         round.timerTextObject = round.timerText.gameObject;
         round.vaultTextObject = MakeText("Vault Text", "THE VAULT CRACKS IN").gameObject;
@@ -95,8 +97,11 @@ public static partial class Scenes
         money.player4text = MakeText("P4 Money");
         vault.AddComponent<VaultSWATChecker>();
         vault.AddComponent<VaultInteraction>();
-        Trigger(vault, new Vector3(4, 3, 4));
+        Box(vault, new Vector3(4, 3, 4)).isTrigger = true;
         Make("Vault Door", null, new Vector3(0, 0, -2));
+
+        for (int i = 0; i < 2; i++)
+            Box(Make("Wall " + (i + 1), null, new Vector3(-17 + 34 * i, 0, 3.5f)), new Vector3(1, 3, 27));
 
         Splatter splatter = Make("Ground").AddComponent<Splatter>();
         splatter.splatTextures = new[] { new Texture2D(64, 64) { name = "splatTextures" } };
@@ -114,7 +119,7 @@ public static partial class Scenes
             GameObject point = Make("Extraction Point " + (extraction.extractionPoints.Count + 1), null, at);
             point.layer = 10;
             point.AddComponent<ExtractionInteraction>();
-            Trigger(point, new Vector3(4, 3, 4));
+            Box(point, new Vector3(4, 3, 4)).isTrigger = true;
             point.SetActive(false);
             extraction.extractionPoints.Add(point);
         }
@@ -260,12 +265,15 @@ public static partial class Scenes
         return officer;
     }
 
-    private static void Trigger(GameObject go, Vector3 size)
+    /// <summary>
+    /// A box collider standing on the ground at the object's origin (solid: a wall; or a trigger).
+    /// </summary>
+    private static BoxCollider Box(GameObject go, Vector3 size)
     {
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.center = new Vector3(0, size.y / 2, 0);
         box.size = size;
-        box.isTrigger = true;
+        return box;
     }
 
     private static void Tutorial()
@@ -278,20 +286,14 @@ public static partial class Scenes
         tutorial.deathTutorialTimer = 4f;
         tutorial.extractionTutorialTimer = 4f;
         tutorial.finalTipTimer = 4f;
-        tutorial.openingTutorialObject = Panel("Opening Tutorial");
-        tutorial.controlsTutorialObject = Panel("Controls Tutorial");
-        tutorial.vaultTutorialObject = Panel("Vault Tutorial");
-        tutorial.combatTutorialObject = Panel("Combat Tutorial");
-        tutorial.deathTutorialObject = Panel("Death Tutorial");
-        tutorial.extractionTutorialObject = Panel("Extraction Tutorial");
-        tutorial.finalTipObject = Panel("Final Tip");
-        tutorial.leaveTutorialObject = Panel("Leave Tutorial");
+        tutorial.openingTutorialObject = MakeHidden("Opening Tutorial");
+        tutorial.controlsTutorialObject = MakeHidden("Controls Tutorial");
+        tutorial.vaultTutorialObject = MakeHidden("Vault Tutorial");
+        tutorial.combatTutorialObject = MakeHidden("Combat Tutorial");
+        tutorial.deathTutorialObject = MakeHidden("Death Tutorial");
+        tutorial.extractionTutorialObject = MakeHidden("Extraction Tutorial");
+        tutorial.finalTipObject = MakeHidden("Final Tip");
+        tutorial.leaveTutorialObject = MakeHidden("Leave Tutorial");
     }
 
-    private static GameObject Panel(string name)
-    {
-        GameObject panel = Make(name);
-        panel.SetActive(false);
-        return panel;
-    }
 }

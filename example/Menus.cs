@@ -11,10 +11,8 @@ public static partial class Scenes
     {
         Common();
         GameObject main = Make("Main Menu");
-        GameObject instructions = Make("Instructions Panel");
-        instructions.SetActive(false);
-        GameObject skip = Make("Skip Icon", instructions.transform);
-        skip.SetActive(false);
+        GameObject instructions = MakeHidden("Instructions Panel");
+        GameObject skip = MakeHidden("Skip Icon", instructions.transform);
 
         var menu = Make("MainMenuManager").AddComponent<MainMenuManager>();
         Button newGame = Make("New Game", main.transform).AddComponent<Button>();
@@ -39,8 +37,7 @@ public static partial class Scenes
     private static void InstructionsMenu()
     {
         Common();
-        GameObject prompt = Make("Skip Prompt");
-        prompt.SetActive(false);
+        GameObject prompt = MakeHidden("Skip Prompt");
         var manager = Make("InstructionMenuManager").AddComponent<InstructionMenuManager>();
         manager.skipUIElement = prompt;
         manager.waitTime = 3f;
@@ -61,31 +58,31 @@ public static partial class Scenes
         end.p1KillsText = MakeText("P1 Kills");
         end.p1SWATKillsText = MakeText("P1 SWAT Kills");
         end.p1MoneyText = MakeText("P1 Money");
-        end.p1CrownImage = Award("P1 Crown");
-        end.p1CapatalistAweard = Award("P1 Capitalist");
-        end.p1BetrayerAweard = Award("P1 Betrayer");
-        end.p1DefenderAweard = Award("P1 Defender");
+        end.p1CrownImage = MakeHidden("P1 Crown");
+        end.p1CapatalistAweard = MakeHidden("P1 Capitalist");
+        end.p1BetrayerAweard = MakeHidden("P1 Betrayer");
+        end.p1DefenderAweard = MakeHidden("P1 Defender");
         end.p2KillsText = MakeText("P2 Kills");
         end.p2SWATKillsText = MakeText("P2 SWAT Kills");
         end.p2MoneyText = MakeText("P2 Money");
-        end.p2CrownImage = Award("P2 Crown");
-        end.p2CapatalistAweard = Award("P2 Capitalist");
-        end.p2BetrayerAweard = Award("P2 Betrayer");
-        end.p2DefenderAweard = Award("P2 Defender");
+        end.p2CrownImage = MakeHidden("P2 Crown");
+        end.p2CapatalistAweard = MakeHidden("P2 Capitalist");
+        end.p2BetrayerAweard = MakeHidden("P2 Betrayer");
+        end.p2DefenderAweard = MakeHidden("P2 Defender");
         end.p3KillsText = MakeText("P3 Kills");
         end.p3SWATKillsText = MakeText("P3 SWAT Kills");
         end.p3MoneyText = MakeText("P3 Money");
-        end.p3CrownImage = Award("P3 Crown");
-        end.p3CapatalistAweard = Award("P3 Capitalist");
-        end.p3BetrayerAweard = Award("P3 Betrayer");
-        end.p3DefenderAweard = Award("P3 Defender");
+        end.p3CrownImage = MakeHidden("P3 Crown");
+        end.p3CapatalistAweard = MakeHidden("P3 Capitalist");
+        end.p3BetrayerAweard = MakeHidden("P3 Betrayer");
+        end.p3DefenderAweard = MakeHidden("P3 Defender");
         end.p4KillsText = MakeText("P4 Kills");
         end.p4SWATKillsText = MakeText("P4 SWAT Kills");
         end.p4MoneyText = MakeText("P4 Money");
-        end.p4CrownImage = Award("P4 Crown");
-        end.p4CapatalistAweard = Award("P4 Capitalist");
-        end.p4BetrayerAweard = Award("P4 Betrayer");
-        end.p4DefenderAweard = Award("P4 Defender");
+        end.p4CrownImage = MakeHidden("P4 Crown");
+        end.p4CapatalistAweard = MakeHidden("P4 Capitalist");
+        end.p4BetrayerAweard = MakeHidden("P4 Betrayer");
+        end.p4DefenderAweard = MakeHidden("P4 Defender");
     }
 
     /// <summary>RoundMenu (reached as SCENE): money texts, Back to menu (first) and Exit buttons.</summary>
@@ -107,10 +104,4 @@ public static partial class Scenes
         menu.p4Money = 8;
     }
 
-    private static GameObject Award(string name)
-    {
-        GameObject go = Make(name);
-        go.SetActive(false);
-        return go;
-    }
 }

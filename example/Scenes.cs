@@ -73,6 +73,16 @@ public static partial class Scenes
         return go;
     }
 
+    /// <summary>
+    /// A new object that starts hidden.
+    /// </summary>
+    private static GameObject MakeHidden(string name, Transform parent = null)
+    {
+        GameObject go = Make(name, parent);
+        go.SetActive(false);
+        return go;
+    }
+
     private static Text MakeText(string name, string text = "")
     {
         Text t = Make(name).AddComponent<Text>();
