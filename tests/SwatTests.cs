@@ -87,7 +87,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void Waves2_FirstGroupHeldAtSpawnPointsThenWalksToWaypoints_TopUpsGrowToMaximum()
+    public void Waves2FirstGroupHeldAtSpawnPointsThenWalksToWaypointsTopUpsGrowToMaximum()
     {
         World.Load("Exhibition1");
         WaveManager2 waves = Find<WaveManager2>();
@@ -126,7 +126,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void Officer_HoversAtDistanceAndShootsOnItsTimer_TracksWhereTheAvatarWasWhenSightIsLost()
+    public void OfficerHoversAtDistanceAndShootsOnItsTimerTracksWhereTheAvatarWasWhenSightIsLost()
     {
         World.Load("Exhibition1");
         World.Run(9.5f);
@@ -168,7 +168,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void OfficerShotByPlayer_Splats_CountsTheSwatKillForThatPlayer_GoesAfterFiveSeconds()
+    public void OfficerShotByPlayerSplatsCountsTheSwatKillForThatPlayerGoesAfterFiveSeconds()
     {
         World.Load("Exhibition1");
         World.Run(9f);
@@ -203,7 +203,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void WaveManagerSendsItsFirstWaveAfterTheCountdown_SpawnEventAddsAnOfficerThroughSwatSpawner()
+    public void WaveManagerSendsItsFirstWaveAfterTheCountdownSpawnEventAddsAnOfficerThroughSwatSpawner()
     {
         World.Load("Exhibition1");
         Find<WaveManager2>().enabled = false;
@@ -226,7 +226,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void StateMachine_AppliesChangesInLateUpdate_LastRequestWins_ControlTogglesStatesAndAgent()
+    public void StateMachineAppliesChangesInLateUpdateLastRequestWinsControlTogglesStatesAndAgent()
     {
         World.Load("Exhibition1");
         Wall(0, 50, 60, 1);
@@ -265,7 +265,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void WaveManager_MovesOnWhenAWaveIsAllSpawnedAndDown_ThenRepeatsTheRepeatingWave()
+    public void WaveManagerMovesOnWhenAWaveIsAllSpawnedAndDownThenRepeatsTheRepeatingWave()
     {
         World.Load("Exhibition1");
         Find<WaveManager2>().enabled = false;
@@ -279,7 +279,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void VaultChecker_TurretIsTheEarliestLivingOfficerInside_DeadOnesDropped_VaultSecureHaltsHoverers()
+    public void VaultCheckerTurretIsTheEarliestLivingOfficerInsideDeadOnesDroppedVaultSecureHaltsHoverers()
     {
         World.Load("Exhibition1");
         Wall(-4.5f, 0, 1, 40);
@@ -325,7 +325,7 @@ public class SwatTests
     }
 
     [Fact]
-    public void BulletsFromAPlayerControlledOfficerDoNotKillOfficers_AnAIOfficersBulletsDo()
+    public void BulletsFromAPlayerControlledOfficerDoNotKillOfficersAnAIOfficersBulletsDo()
     {
         World.Load("Exhibition1");
         Wall(0, 50, 60, 1);
