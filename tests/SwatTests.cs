@@ -186,6 +186,7 @@ public class SwatTests
         XCI.SetAxis(4, XboxAxis.RightTrigger, 0);
 
         Assert.True(Down(officer));
+        Assert.False(officer.IsAlive());
         Assert.Equal(1, died);
         Assert.False(officer.GetComponent<FiniteStateMachine>().enabled);
         Assert.False(officer.GetComponent<NavMeshAgent>().enabled);
