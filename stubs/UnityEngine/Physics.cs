@@ -131,18 +131,16 @@ namespace UnityEngine
             public override int GetHashCode() { return RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b); }
         }
 
-        static readonly HashSet<Pair> s_overlapping = new HashSet<Pair>();
-        static readonly List<Pair> s_order = new List<Pair>();   // the same pairs, in the order they began
+        static readonly List<Pair> s_overlapping = new List<Pair>();   // in the order they began
 
         internal static void Reset()
         {
             s_overlapping.Clear();
-            s_order.Clear();
         }
 
         internal static void Step()
         {
-            foreach (Rigidbody body in new List<Rigidbody>(Host.Live<Rigidbody>()))
+            foreach (Rigidbody body in Host.Live<Rigidbody>())
                 body.PhysicsStep();
 
             var colliders = new List<Collider>();
@@ -157,8 +155,8 @@ namespace UnityEngine
                 detects[i] = body != null && body.detectCollisions;
             }
 
+            var before = new HashSet<Pair>(s_overlapping);
             var now = new HashSet<Pair>();
-            var nowOrder = new List<Pair>();
             var entered = new List<Pair>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -171,21 +169,13 @@ namespace UnityEngine
                     if (!bounds[i].Intersects(bounds[j])) continue;
                     var pair = new Pair(a, b);
                     now.Add(pair);
-                    if (!s_overlapping.Contains(pair)) entered.Add(pair);
+                    if (!before.Contains(pair)) entered.Add(pair);
                 }
             }
 
-            var exited = new List<Pair>();
-            foreach (Pair pair in s_order)
-            {
-                if (now.Contains(pair)) nowOrder.Add(pair);
-                else exited.Add(pair);
-            }
-            nowOrder.AddRange(entered);
-            s_overlapping.Clear();
-            s_overlapping.UnionWith(now);
-            s_order.Clear();
-            s_order.AddRange(nowOrder);
+            List<Pair> exited = s_overlapping.FindAll(pair => !now.Contains(pair));
+            s_overlapping.RemoveAll(pair => !now.Contains(pair));
+            s_overlapping.AddRange(entered);
 
             foreach (Pair pair in exited)
             {
@@ -196,7 +186,7 @@ namespace UnityEngine
             // deactivated) gets no more enters; the pair is dropped so no exit follows either.
             foreach (Pair pair in entered)
             {
-                if (!StillOn(pair)) { s_overlapping.Remove(pair); s_order.Remove(pair); continue; }
+                if (!StillOn(pair)) { s_overlapping.Remove(pair); continue; }
                 Host.Send(pair.a.gameObject, "OnTriggerEnter", pair.b);
                 Host.Send(pair.b.gameObject, "OnTriggerEnter", pair.a);
             }
