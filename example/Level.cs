@@ -285,7 +285,7 @@ public static partial class Scenes
         tutorial.combatTutorialTimer = 4f;
         tutorial.deathTutorialTimer = 4f;
         tutorial.extractionTutorialTimer = 4f;
-        tutorial.finalTipTimer = 4f;
+        tutorial.finalTipTimer = 6f;
         tutorial.openingTutorialObject = MakeHidden("Opening Tutorial");
         tutorial.controlsTutorialObject = MakeHidden("Controls Tutorial");
         tutorial.vaultTutorialObject = MakeHidden("Vault Tutorial");

@@ -51,9 +51,7 @@ public class TutorialManager : MonoBehaviour {
 	void OpeningTutorial() {
 		openingTutorialObject.SetActive(true);
 		tutorialTimer = openingTutorialTimer;
-		// After the opening panel the chain goes to its hide step, which ends the tutorial, so
-		// ControlsTutorial through ClearEndTutorial are not reached from this chain.
-		activeTutorial = "HideOpeningTutorial";
+		activeTutorial = "ControlsTutorial";
 	}
 
 	void HideOpeningTutorial() {
@@ -100,16 +98,15 @@ public class TutorialManager : MonoBehaviour {
 	void FinalTip() {
 		extractionTutorialObject.SetActive(false);
 		finalTipObject.SetActive(true);
-		// This step reuses extractionTutorialTimer, so finalTipTimer has no effect.
-		tutorialTimer = extractionTutorialTimer;
+		tutorialTimer = finalTipTimer;
 		activeTutorial = "ClearEndTutorial";
 	}
 
 	void ClearEndTutorial() {
 		finalTipObject.SetActive(false);
 		leaveTutorialObject.SetActive(true);
-		// No timer is set and the tutorial is never marked done, so Update invokes this step again
-		// on every frame.
+		// Setting done ends the chain, so this step runs once.
+		tutorialIsDone = true;
 		Debug.Log("Tutorial End - " + activeTutorial);
 	}
 }

@@ -191,17 +191,27 @@ public class MenuTests
     }
 
     [Fact]
-    public void TutorialShowsTheOpeningPanelAfterADelayThenHidesIt()
+    public void TutorialShowsEachPanelInTurnOnItsOwnTimerThenEnds()
     {
         World.Load("GreyBoxTest1");
         World.Run(1.4f);
         Assert.DoesNotContain("show Opening Tutorial", World.Printed);
         World.Run(0.2f);
         Assert.Contains("show Opening Tutorial", World.Printed);
-        Assert.DoesNotContain("hide Opening Tutorial", World.Printed);
-        World.Run(4f);
-        Assert.Contains("hide Opening Tutorial", World.Printed);
-        Assert.DoesNotContain("show Controls Tutorial", World.Printed);
+        // Each panel stays for its own timer: 4 s each, then 6 s for the final tip (not the extraction panel's 4).
+        string[] panels = { "Opening Tutorial", "Controls Tutorial", "Vault Tutorial", "Combat Tutorial",
+            "Death Tutorial", "Extraction Tutorial", "Final Tip", "Leave Tutorial" };
+        for (int i = 1; i < panels.Length; i++)
+        {
+            float shown = Time.time;
+            while (!World.Printed.Contains("show " + panels[i]) && Time.time < 60) World.Run(0.02f);
+            Assert.InRange(Time.time - shown, i == 7 ? 5.9f : 3.9f, i == 7 ? 6.2f : 4.2f);
+            Assert.Contains("hide " + panels[i - 1], World.Printed);
+        }
+        World.Run(1f);
+        string log = "log: Tutorial End - ClearEndTutorial";
+        Assert.Contains(log, World.Printed);
+        Assert.Equal(World.Printed.IndexOf(log), World.Printed.LastIndexOf(log));
     }
 
     [Fact]
