@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -20,6 +22,7 @@ public static partial class Scenes
         newGame.onClick.AddListener(menu.NewGame);
         exit.onClick.AddListener(menu.Exit);
         menu.MenuItems = new[] { newGame, exit };
+        OnHover(menu.MenuItems, menu.HighlightMenuItem);
 
         var pad = Make("MenuControllerHandler").AddComponent<MenuControllerHandler>();
         pad.mainMenuObject = main;
@@ -95,6 +98,7 @@ public static partial class Scenes
         back.onClick.AddListener(menu.BackToMenu);
         exit.onClick.AddListener(Application.Quit);
         menu.MenuItems = new[] { back, exit };
+        OnHover(menu.MenuItems, menu.HighlightMenuItem);
         menu.player1text = MakeText("P1 Money");
         menu.player2text = MakeText("P2 Money");
         menu.player3text = MakeText("P3 Money");
@@ -104,4 +108,15 @@ public static partial class Scenes
         menu.p4Money = 8;
     }
 
+    /// <summary>An EventTrigger on each button whose PointerEnter calls highlight with that button's index.</summary>
+    private static void OnHover(Button[] buttons, UnityAction<int> highlight)
+    {
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            int idx = i;
+            var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            entry.callback.AddListener(data => highlight(idx));
+            buttons[i].gameObject.AddComponent<EventTrigger>().triggers.Add(entry);
+        }
+    }
 }

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XboxCtrlrInput;
 
@@ -78,15 +79,17 @@ public class Program
     static Action Parse(string[] w, string line)
     {
         if (w.Length == 2 && w[1] == "end") return () => done = true;
-        if (w.Length >= 3 && w[1] == "click")
+        if (w.Length >= 3 && (w[1] == "click" || w[1] == "hover"))
         {
-            string name = line.Substring(line.IndexOf("click") + 5).Trim();
+            string name = line.Substring(line.IndexOf(w[1]) + 5).Trim();
             return () =>
             {
                 GameObject go = GameObject.Find(name);
-                Button button = go == null ? null : go.GetComponent<Button>();
+                Button button = go == null || w[1] != "click" ? null : go.GetComponent<Button>();
+                EventTrigger trigger = go == null || w[1] != "hover" ? null : go.GetComponent<EventTrigger>();
                 if (button != null) button.onClick.Invoke();
-                else Console.Error.WriteLine("click: no active button named " + name);
+                else if (trigger != null) trigger.OnPointerEnter(new PointerEventData());
+                else Console.Error.WriteLine(w[1] + ": no active " + (w[1] == "click" ? "button" : "EventTrigger") + " named " + name);
             };
         }
         if (w.Length == 4 && w[1] == "key" && Enum.TryParse(w[2], out KeyCode key) && Enum.IsDefined(key) && (w[3] == "down" || w[3] == "up"))

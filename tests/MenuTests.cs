@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XboxCtrlrInput;
 using Xunit;
@@ -30,13 +31,18 @@ public class MenuTests
         GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
     }
 
+    static void Hover(string name)
+    {
+        GameObject.Find(name).GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData());
+    }
+
     [Fact]
     public void MainMenuSelectsNewGameLoadsInstructionsAndExitQuits()
     {
         World.Load("MainMenu1");
         World.Run(0.1f);
         Assert.Contains("select New Game", World.Printed);
-        UnityEngine.Object.FindObjectOfType<MainMenuManager>().HighlightMenuItem(1);
+        Hover("Exit");
         Assert.Contains("select Exit", World.Printed);
         Click("New Game");
         World.Run(0.2f);
@@ -47,6 +53,7 @@ public class MenuTests
         World.Load("MainMenu1");
         Click("Exit");
         Assert.True(Host.quit);
+        Assert.Contains("quit", World.Printed);
     }
 
     [Fact]
@@ -170,7 +177,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void RoundMenuMovesWithinTheEndsAndSpaceClicksBackToMenu()
+    public void RoundMenuMovesWithinTheEndsByKeysOrHoverAndSpaceClicks()
     {
         World.Load("RoundMenu");
         World.Run(0.1f);
@@ -188,6 +195,12 @@ public class MenuTests
         Key(KeyCode.Space);
         World.Run(0.3f);
         Assert.Equal("MainMenu1", Host.sceneName);
+
+        World.Load("RoundMenu");
+        World.Run(0.1f);
+        Hover("Exit");
+        Key(KeyCode.Space);
+        Assert.True(Host.quit);
     }
 
     [Fact]

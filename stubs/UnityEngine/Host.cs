@@ -140,6 +140,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in Live<Behaviour>()) Send(b, "OnApplicationQuit", null);
             quit = true;
+            Print("quit");
         }
 
         internal static bool IsScene(GameObject go)

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UI Text, Image and Button, UnityEvent and the EventSystem selection, kept plain.
+// Stand-in for the Unity engine: UI Text, Image and Button, UnityEvent, the EventSystem selection and EventTrigger,
+// kept plain.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -23,10 +24,65 @@ namespace UnityEngine.Events
                 call();
         }
     }
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent<T0>
+    {
+        private UnityAction<T0> _calls;
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            _calls += call;
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            if (_calls != null) _calls(arg0);
+        }
+    }
 }
 
 namespace UnityEngine.EventSystems
 {
+    using UnityEngine.Events;
+
+    public class BaseEventData
+    {
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter
+    }
+
+    public class EventTrigger : MonoBehaviour
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerEnter;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        // The event system calls this when the pointer enters the object.
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+            foreach (Entry entry in triggers)
+                if (entry.eventID == EventTriggerType.PointerEnter)
+                    entry.callback.Invoke(eventData);
+        }
+    }
+
     public class EventSystem
     {
         public static EventSystem current { get; set; }
