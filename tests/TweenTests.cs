@@ -14,7 +14,7 @@ public class TweenTests
         steps = 1;
         yield return null;
         steps = 2;
-        yield return new WaitForSeconds(0.5f);
+        for (int frame = 0; frame < 25; frame++) yield return null;
         steps = 3;
     }
 
@@ -41,7 +41,7 @@ public class TweenTests
         World.Run(0.1f);
         Assert.Equal(2, steps);
         Assert.False(finished);
-        World.Run(0.5f);   // the inner WaitForSeconds is honoured
+        World.Run(0.5f);
         Assert.Equal(3, steps);
         Assert.True(finished);
         Assert.True(job.IsFinished());

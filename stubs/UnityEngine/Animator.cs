@@ -12,7 +12,7 @@ namespace UnityEngine
             _parameters[name] = value;
         }
 
-        // A set trigger reads true until ResetTrigger (nothing consumes it here).
+        // A set trigger stays true (nothing consumes it here).
         public bool GetBool(string name)
         {
             bool value;
@@ -22,11 +22,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             _parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            _parameters[name] = false;
         }
     }
 }

@@ -51,7 +51,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;   // 0 = X, 1 = Y, 2 = Z
 
         internal override Vector3 LocalCenter() { return center; }
 
@@ -59,8 +58,6 @@ namespace UnityEngine
         {
             float r = Math.Abs(radius);
             float half = Math.Max(Math.Abs(height) * 0.5f, r);
-            if (direction == 0) return new Vector3(half, r, r);
-            if (direction == 2) return new Vector3(r, r, half);
             return new Vector3(r, half, r);
         }
     }

@@ -20,7 +20,6 @@ namespace UnityEngine
         public string tag
         {
             get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
         }
 
         public override string name
@@ -30,7 +29,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(System.Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 
@@ -59,30 +57,14 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
     /// <summary>
-    /// A running coroutine: yield null waits one frame, a yielded IEnumerator runs to its end first,
-    /// WaitForSeconds waits game time.
+    /// A running coroutine: yield null waits one frame, a yielded IEnumerator runs to its end first.
     /// </summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal int lastFrame;
-        internal float resumeAt;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -108,7 +90,6 @@ namespace UnityEngine
                     _stack.Push(nested);
                     continue;
                 }
-                resumeAt = yielded is WaitForSeconds wait ? Time.time + wait.seconds : 0f;
                 return;
             }
             done = true;

@@ -286,7 +286,7 @@ namespace UnityEngine
                     c.done = true;
                     continue;
                 }
-                if (c.lastFrame >= frameCount || Time.time + 0.0001f < c.resumeAt) continue;
+                if (c.lastFrame >= frameCount) continue;
                 try { c.Advance(); }
                 catch (Exception e)
                 {

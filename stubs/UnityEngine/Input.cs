@@ -33,13 +33,11 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
 
-        public Touch(Vector2 position, TouchPhase phase, int fingerId = 0)
+        public Touch(Vector2 position, TouchPhase phase)
         {
             this.position = position;
             this.phase = phase;
-            this.fingerId = fingerId;
         }
     }
 
@@ -48,11 +46,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> _current = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _previous = new HashSet<KeyCode>();
         private static Touch[] _touches = new Touch[0];
-
-        public static bool GetKey(KeyCode key)
-        {
-            return _current.Contains(key);
-        }
 
         // Down and Up are true only during the frame after the host changed the key's state.
         public static bool GetKeyDown(KeyCode key)

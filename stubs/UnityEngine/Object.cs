@@ -31,11 +31,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !IsNull(o);
-        }
-
         public override bool Equals(object other)
         {
             return ReferenceEquals(this, other) || (other == null && destroyed);
@@ -61,16 +56,6 @@ namespace UnityEngine
             GameObject go = target as GameObject;
             if (go == null && target is Component c) go = c.gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Host.Clone(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Host.Clone(original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object

@@ -16,7 +16,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
@@ -30,12 +29,6 @@ namespace UnityEngine
         {
             this.center = center;
             this.extents = size * 0.5f;
-        }
-
-        public Vector3 size
-        {
-            get { return extents * 2f; }
-            set { extents = value * 0.5f; }
         }
 
         public Vector3 min { get { return center - extents; } }
@@ -113,7 +106,6 @@ namespace UnityEngine
             if (best == null) return false;
             hitInfo.collider = best;
             hitInfo.distance = bestDistance;
-            hitInfo.point = origin + dir * bestDistance;
             return true;
         }
 

@@ -5,13 +5,11 @@ namespace UnityEngine
 {
     public class Collider2D : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
-        public Vector2 offset { get; set; }
     }
 
     public class Rigidbody2D : Component
@@ -25,17 +23,17 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        // Only the zero direction that the scripts use: a point test, the first enabled box that holds the point.
+        // Only the zero direction that the scripts use: a point test, the first box that holds the point.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
             foreach (Collider2D c in Host.Live<Collider2D>())
             {
                 BoxCollider2D box = c as BoxCollider2D;
-                if (box == null || !box.enabled) continue;
+                if (box == null) continue;
                 Vector3 p = box.transform.position;
                 Vector3 s = box.transform.lossyScale;
                 float hx = Math.Abs(box.size.x * s.x) * 0.5f, hy = Math.Abs(box.size.y * s.y) * 0.5f;
-                if (Math.Abs(origin.x - p.x - box.offset.x) <= hx && Math.Abs(origin.y - p.y - box.offset.y) <= hy)
+                if (Math.Abs(origin.x - p.x) <= hx && Math.Abs(origin.y - p.y) <= hy)
                     return new RaycastHit2D { collider = box };
             }
             return new RaycastHit2D();

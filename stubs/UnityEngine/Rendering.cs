@@ -53,7 +53,6 @@ namespace UnityEngine
         private Material _material;
         private bool _ownsMaterial;
 
-        public bool enabled { get; set; } = true;
         public bool receiveShadows { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 
@@ -91,14 +90,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        // mesh and sharedMesh are the same mesh here.
         public Mesh mesh { get; set; }
-
-        public Mesh sharedMesh
-        {
-            get { return mesh; }
-            set { mesh = value; }
-        }
     }
 
     public class Sprite : Object { }
@@ -112,8 +104,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color[] _pixels;
-
-        public Texture2D() { }
 
         public Texture2D(int width, int height)
         {
@@ -136,15 +126,10 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
-
-        public RenderTexture() { }
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
     }
 
@@ -184,6 +169,5 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 }

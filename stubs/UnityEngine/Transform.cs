@@ -19,25 +19,23 @@ namespace UnityEngine
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value); }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            if (ReferenceEquals(newParent, _parent)) return;
-            Vector3 pos = position;
-            Quaternion rot = rotation;
-            Vector3 scale = lossyScale;
-            bool wasActive = gameObject.activeInHierarchy;
-            if (_parent != null) _parent.children.Remove(this);
-            _parent = newParent;
-            if (newParent != null) newParent.children.Add(this);
-            position = pos;
-            rotation = rot;
-            Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
-            _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            bool nowActive = gameObject.activeInHierarchy;
-            if (wasActive != nowActive) Host.ActiveChanged(gameObject, nowActive);
+            set
+            {
+                if (ReferenceEquals(value, _parent)) return;
+                Vector3 pos = position;
+                Quaternion rot = rotation;
+                Vector3 scale = lossyScale;
+                bool wasActive = gameObject.activeInHierarchy;
+                if (_parent != null) _parent.children.Remove(this);
+                _parent = value;
+                if (value != null) value.children.Add(this);
+                position = pos;
+                rotation = rot;
+                Vector3 ps = value == null ? Vector3.one : value.lossyScale;
+                _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                bool nowActive = gameObject.activeInHierarchy;
+                if (wasActive != nowActive) Host.ActiveChanged(gameObject, nowActive);
+            }
         }
 
         /// <summary>Joins a parent keeping the local values (for copies).</summary>
@@ -141,11 +139,6 @@ namespace UnityEngine
         {
             Vector3 direction = worldPosition - position;
             if (direction.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(direction, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
         }
     }
 }
