@@ -11,6 +11,7 @@ public class EaseTests
             Assert.Equal(1f, ease(1f), 2);
             Assert.Equal(0f, ease(0f), 2);
         }
+        Assert.Equal(0.866f, Ease.CIRC_OUT(0.5f), 3);
         Assert.True(Ease.BACK_IN(0.5f) < 0f);
         Assert.True(Ease.ELASTIC_OUT(0.1f) > 1f);
     }

@@ -93,7 +93,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void InstructionsIgnoreEarlyPressesThenSkipToTheTutorial()
+    public void InstructionsIgnoreEarlyPressesThenSpaceOrASkipsToTheTutorial()
     {
         World.Load("InstructionsMenu1");
         World.Run(1f);
@@ -105,6 +105,12 @@ public class MenuTests
         World.Run(0.2f);
         Assert.Contains("show Skip Prompt", World.Printed);
         Key(KeyCode.Space);
+        World.Run(0.3f);
+        Assert.Equal("GreyBoxTest1", Host.sceneName);
+
+        World.Load("InstructionsMenu1");
+        World.Run(3.1f);
+        Pad(XboxButton.A, 3);
         World.Run(0.3f);
         Assert.Equal("GreyBoxTest1", Host.sceneName);
     }
@@ -166,8 +172,8 @@ public class MenuTests
     [Fact]
     public void EndMenuAwardsGoToTheLeadersAndTheirTies()
     {
-        // One leader each; a later leader clears an earlier two-way tie (kills 2, 2, 5).
-        Assert.Equal("- c$d b -", Awards(new[] { 2, 2, 5, 0 }, new[] { 0, 1, 0, 0 }, new[] { 5, 9, 2, 0 }));
+        // One leader each; a later leader clears an earlier two-way tie (kills and SWAT kills 2, 2, 5).
+        Assert.Equal("- c$ bd -", Awards(new[] { 2, 2, 5, 0 }, new[] { 2, 2, 5, 0 }, new[] { 5, 9, 2, 0 }));
         // Two-way, three-way and four-way ties; all-zero SWAT kills give no Defender.
         Assert.Equal("bd b d d", Awards(new[] { 2, 2, 0, 1 }, new[] { 3, 0, 3, 3 }, new[] { 0, 0, 0, 0 }));
         Assert.Equal("b c$b c$b c$b", Awards(new[] { 2, 2, 2, 2 }, new[] { 0, 0, 0, 0 }, new[] { 0, 6, 6, 6 }));

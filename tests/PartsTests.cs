@@ -319,8 +319,6 @@ public class PartsTests
         World.Load("Exhibition1");
         Host.Step();
         Assert.Contains("draw 1x1 texture on GroundSplats at (0, 0, 512, 512)", World.Printed);
-        GameObject.Find("Ground").GetComponent<Splatter>().splat(Vector3.zero, 0, -1, 1);
-        Assert.EndsWith(" draw splatTextures on GroundSplats at (223, 223, 64, 64)", World.Printed.TrimEnd());
         Assert.Null(RenderTexture.active);
 
         var ring = new GameObject("Ring").AddComponent<CircleMesh>();

@@ -144,10 +144,19 @@ public class PlayerJobTests
         Assert.Equal(Seconds(last) + 1f, Seconds(end), 2);
     }
 
-    // Job 9: one point opens with its sounds; holding A in it escapes.
+    // Job 9: one point opens with its sounds; holding A in it escapes and swaps to the other avatar.
     [Fact]
-    public void ExtractionOpensOnePointAndHoldingAInItEscapes()
+    public void ExtractionOpensOnePointAndHoldingAInItEscapesToTheOtherAvatar()
     {
+        // An escape swaps the player over to its other avatar.
+        World.Load("Exhibition1");
+        Singleton<ExtractionManager>.Instance.extractionPoints[0].SetActive(true);
+        Drive(1, A(1, 1).transform, new Vector3(-16, 0, -14));
+        Press(1, XboxButton.A, 1f);
+        World.Run(0.5f);
+        Assert.Equal(PlayerAvatar.PlayerState.ESCAPING, A(1, 1).playerState);
+        Assert.Same(A(1, 2), P(1).selectedAvatar);
+
         World.Load("Exhibition1");
         CollectWithPlayer(1);
         World.Run(45.1f - Time.time);
@@ -174,9 +183,9 @@ public class PlayerJobTests
         Saw("scene: EndMenu1", "text P1 Money: $ " + money + " K");
     }
 
-    // Job 10: hold A at the vault to collect; the money texts rise; moving stops collecting.
+    // Job 10: hold A at the vault to collect; the money texts rise; moving, turning or firing stops collecting.
     [Fact]
-    public void HoldingAAtTheVaultCollectsUntilTheAvatarMoves()
+    public void HoldingAAtTheVaultCollectsUntilTheAvatarMovesTurnsOrFires()
     {
         World.Load("Exhibition1");
         PlayerAvatar first = A(1, 1);
@@ -198,6 +207,20 @@ public class PlayerJobTests
         int money = Money().p1Money;
         World.Run(4);
         Assert.Equal(money, Money().p1Money);
+
+        // Turning with the right stick, and firing, stop collecting too (the prompt comes back on entering again).
+        foreach (XboxAxis axis in new[] { XboxAxis.RightStickX, XboxAxis.RightTrigger })
+        {
+            Drive(1, first.transform, new Vector3(-5, 0, 0));
+            Drive(1, first.transform, Vector3.zero);
+            Press(1, XboxButton.A, 1f);
+            World.Run(0.5f);
+            Assert.Equal(1, Money().numberOfPlayers);
+            Press(1, XboxButton.LeftBumper, 0.4f);
+            Hold(1, axis, 1, 0.2f);
+            Assert.Equal(PlayerAvatar.PlayerState.IDLE, first.playerState);
+            Assert.Equal(0, Money().numberOfPlayers);
+        }
     }
 
     // Job 11: four players, each with the two avatars of its colour, a ring and its HUD icons.
@@ -255,11 +278,16 @@ public class PlayerJobTests
     }
 
     // Job 14: a trigger pull fires a three-bullet burst in team colour, then the gun cools down for 1 s; bullets
-    // fly and end on a hit (player 1's shots at player 2) or expire after 1 s (player 4's shots hit nothing).
+    // fly and end on a hit (player 1's shots at player 2) or expire after 1 s (player 4's shots hit nothing but an
+    // open extraction point, which they pass).
     [Fact]
     public void TriggerFiresABurstThatFliesAndEnds()
     {
         World.Load("Exhibition1");
+        // An open extraction point (layer 10) in the path of player 4's shots lets them through.
+        GameObject point = Singleton<ExtractionManager>.Instance.extractionPoints[0];
+        point.transform.position = new Vector3(-8, 0, 10);
+        point.SetActive(true);
         XCI.SetAxis(4, XboxAxis.RightTrigger, 1);
         Hold(1, XboxAxis.RightTrigger, 1, 0.5f);
         XCI.SetAxis(4, XboxAxis.RightTrigger, 0);

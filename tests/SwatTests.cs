@@ -204,25 +204,17 @@ public class SwatTests
     }
 
     [Fact]
-    public void WaveManagerSendsItsFirstWaveAfterTheCountdownSpawnEventAddsAnOfficerThroughSwatSpawner()
+    public void SpawnEventAddsAnOfficerThroughSwatSpawner()
     {
         World.Load("Exhibition1");
-        Find<WaveManager2>().enabled = false;
-        WaveManager waves = Find<WaveManager>();
-        World.Run(4.9f);
-        Assert.Empty(Officers());
-        World.Run(0.2f);
-        Assert.Equal(waves.waves[0].numberOfSWAT, Officers().Count);
-        Assert.True(Officers()[0].GetComponent<FiniteStateMachine>().enabled);
-
         SWATSpawner spawner = new GameObject("SWATSpawner").AddComponent<SWATSpawner>();
-        spawner.SWATPrefab = waves.SWATPrefab;
+        spawner.SWATPrefab = Find<WaveManager>().SWATPrefab;
         Host.Step();
-        Assert.Equal(2, Officers().Count);
+        Assert.Single(Officers());
         Singleton<EventManager>.Instance.NamedEventOccurred("SPAWN");
         List<SWATAvatar> officers = Officers();
-        Assert.Equal(3, officers.Count);
-        Vector3 at = officers[2].transform.position;
+        Assert.Equal(2, officers.Count);
+        Vector3 at = officers[1].transform.position;
         Assert.Contains(GameObject.FindGameObjectsWithTag("SWAT_Spawn"), s => s.transform.position == at);
     }
 

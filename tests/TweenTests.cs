@@ -105,13 +105,15 @@ public class TweenTests
     }
 
     [Fact]
-    public void EasedMoveToEndsOnTimeAndOnTarget()
+    public void EasedMoveRotateAndScaleEndOnTimeAndOnTarget()
     {
         World.Clear();
         Transform t = Thing();
         t.position = new Vector3(0, 1, 0);
         var target = new Vector3(10, 1, -4);
         Job move = Tweener.MoveTo(t, target, 1f, Ease.QUAD_IN).Execute();
+        Tweener.RotateTo(t, Quaternion.Euler(0, 90, 0), 1f, Ease.EXPO_IN_OUT).Execute();
+        Tweener.ScaleTo(t, new Vector3(2, 3, 4), 1f).Execute();
         World.Run(0.52f);
         Assert.InRange(t.position.x, 2f, 3f);   // QUAD_IN: a quarter of the way at half time
         World.Run(0.44f);
@@ -119,6 +121,8 @@ public class TweenTests
         World.Run(0.08f);
         Assert.True(move.IsFinished());
         Assert.Equal(target, t.position);
+        Assert.True(Vector3.Distance(Vector3.right, t.forward) < 0.001f);
+        Assert.Equal(new Vector3(2, 3, 4), t.localScale);
     }
 
     [Fact]
