@@ -81,7 +81,7 @@ public class Program
         if (w.Length == 2 && w[1] == "end") return () => done = true;
         if (w.Length >= 3 && (w[1] == "click" || w[1] == "hover"))
         {
-            string name = line.Substring(line.IndexOf(w[1]) + 5).Trim();
+            string name = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
             return () =>
             {
                 GameObject go = GameObject.Find(name);
