@@ -32,7 +32,7 @@ public class MoneyManager : MonoBehaviour {
 		p3Money = 0;
 		p4Money = 0;
 		// Each player is found through its avatars, so a player with no tagged avatar stays null
-		// and CreditMoney would throw.
+		// and CreditMoney passes over it.
 		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 		foreach(GameObject player in players) {
 			Player holder = player.GetComponent<PlayerAvatar>().player;
@@ -74,19 +74,19 @@ public class MoneyManager : MonoBehaviour {
 		// The payout grows with player count: 4 players at 5 per credit gives each living player
 		// 20.
 		moneyToCredit = moneyPerCredit * numberOfPlayers;
-		if (_player1.NumberOfActiveAvatars() > 0) {
+		if (_player1 != null && _player1.NumberOfActiveAvatars() > 0) {
 			p1Money += moneyToCredit;
 		}
 		
-		if (_player2.NumberOfActiveAvatars() > 0) {
+		if (_player2 != null && _player2.NumberOfActiveAvatars() > 0) {
 			p2Money += moneyToCredit;
 		}
 
-		if (_player3.NumberOfActiveAvatars() > 0) {
+		if (_player3 != null && _player3.NumberOfActiveAvatars() > 0) {
 			p3Money += moneyToCredit;
 		}
 
-		if (_player4.NumberOfActiveAvatars() > 0) {
+		if (_player4 != null && _player4.NumberOfActiveAvatars() > 0) {
 			p4Money += moneyToCredit;
 		}
 	}

@@ -422,11 +422,12 @@ public class PlayerJobTests
     }
 
     // Credit starts after startDelay plus one creditTimer; each credit is moneyPerCredit times the collectors, paid
-    // to every player with an avatar in play.
+    // to every player with an avatar in play; a player with no tagged avatar at the start (fewer players) is passed over.
     [Fact]
     public void CreditGrowsWithTheCollectors()
     {
         World.Load("Exhibition1");
+        foreach (PlayerAvatar a in P(4).avatars) a.gameObject.tag = "Untagged";
         Drive(2, A(2, 1).transform, new Vector3(0, 0, 0.5f));
         XCI.SetButton(2, XboxButton.A, true);
         CollectWithPlayer(1);
@@ -435,7 +436,7 @@ public class PlayerJobTests
         World.Run(7f - Time.time);
         Assert.Equal(0, Money().p1Money);
         World.Run(0.1f);
-        Assert.Equal(new[] { 10, 10, 10, 10 },
+        Assert.Equal(new[] { 10, 10, 10, 0 },
             new[] { Money().p1Money, Money().p2Money, Money().p3Money, Money().p4Money });
     }
 
