@@ -1101,9 +1101,11 @@ public class Player {
         };
         move.HasFinished += delegate ()
         {
+            // Cleared first so that only a finished trip allows the next takeover, and the
+            // takeover below can start its own trip.
+            _SWATChevronMoving = null;
             // A Unity object destroyed during the tween compares equal to null. In that case
-            // another officer is taken over; _SWATChevronMoving is still set at that point, so
-            // _TakeOverSWAT returns at once.
+            // another officer is taken over.
             if (targetAvatar == null)
             {
                 _TakeOverSWAT();
@@ -1126,8 +1128,6 @@ public class Player {
                 // When this officer dies, the player takes over another one.
                 targetAvatar.HasDied += _TakeOverSWAT;
             }
-            // Cleared last so that only a finished trip allows the next takeover.
-            _SWATChevronMoving = null;
         };
         move.Execute();
     }

@@ -376,11 +376,19 @@ public class PlayerJobTests
         Hold(2, XboxAxis.RightTrigger, 1, 1.1f);
         Assert.Equal(2, Count("sound playerShootClips", World.Printed.Substring(before.Length)));
 
-        Hold(1, XboxAxis.RightTrigger, 1, 0.5f);
-        Assert.Equal(1, Stats().player1SWATKills);
+        XCI.SetAxis(1, XboxAxis.RightTrigger, 1);
+        while (Stats().player1SWATKills == 0 && Time.time < 60) Host.Step();
+        XCI.SetAxis(1, XboxAxis.RightTrigger, 0);
+        SWATAvatar second = P(2).controlledSWAT;
+        Assert.True(second != null && second != officer);
+
+        // An officer destroyed while the ring is on its way to it hands over another.
+        World.Run(0.1f);
+        Assert.True(P(2)._IsChevronMoving);
+        Object.Destroy(second.gameObject);
         World.Run(1f);
-        Assert.NotNull(P(2).controlledSWAT);
-        Assert.NotSame(officer, P(2).controlledSWAT);
+        Assert.True(P(2).controlledSWAT != null);
+        Assert.NotNull(Child(P(2).controlledSWAT.transform, "Chevron"));
     }
 
     // The rules the jobs rest on.
