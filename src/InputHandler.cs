@@ -20,11 +20,12 @@ public class InputHandler : Singleton<InputHandler> {
 	}
 
 	/// <summary>
-	/// Re-fetches EventManager after a scene load, because the cached reference can belong to a
-	/// destroyed scene.
+	/// Re-fetches EventManager and the camera after a scene load, because the cached references can
+	/// belong to a destroyed scene.
 	/// </summary>
 	void OnLevelWasLoaded(int level) {
 		m_EventManager = Singleton<EventManager>.Instance;
+		m_Camera = Camera.main;
 	}
 
 	void Update() {

@@ -210,6 +210,19 @@ public class PartsTests
         Assert.Equal(new[] { "ended 5.5" }, Frame());
         Input.SetTouches(new Touch(on, TouchPhase.Canceled));
         Assert.Empty(Frame());
+
+        // A handler kept over a scene load turns touches into world space with the new scene's camera.
+        Object.DontDestroyOnLoad(Object.FindObjectOfType<InputHandler>());
+        Host.RegisterScene("Touch", () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>()
+            .transform.position = new Vector3(20, 0, -10));
+        Host.LoadScene("Touch");
+        button = new GameObject("Button");
+        button.transform.position = new Vector3(25, 5, 0);
+        box = button.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(2, 2);
+        events.RegisterTouchBeganEvent(box, t => log.Add("began"));
+        Input.SetTouches(new Touch(on, TouchPhase.Began));
+        Assert.Equal(new[] { "began" }, Frame());
     }
 
     private static GameObject Prefab(string name)
