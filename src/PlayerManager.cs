@@ -62,9 +62,8 @@ public class PlayerManager : Singleton<PlayerManager> {
             if (player.selectedAvatar.playerState != PlayerAvatar.PlayerState.DEAD) {
                 player.UpdateCooldown(Time.deltaTime);
 
-                // Reads the stick with no controller given, so any pad at rest stops every
-                // player's avatar.
-                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY) == 0) {
+                // Reads this player's own stick, so only a centred stick stops the player's avatar.
+                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX, player.playerNumber) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY, player.playerNumber) == 0) {
                     player.selectedAvatar.GetComponent<Rigidbody>().velocity = Vector3.zero;
                     player.selectedAvatar.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
                 }
@@ -76,7 +75,7 @@ public class PlayerManager : Singleton<PlayerManager> {
             if (player.controlledSWAT != null) {
                 player.UpdateCooldown(Time.deltaTime);
 
-                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY) == 0) {
+                if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX, player.playerNumber) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY, player.playerNumber) == 0) {
                     player.controlledSWAT.GetComponent<Rigidbody>().velocity = Vector3.zero;
                     player.controlledSWAT.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
                 }

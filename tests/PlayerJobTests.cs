@@ -261,6 +261,11 @@ public class PlayerJobTests
         Near(new Vector3(-5, 0, -9), avatar.position);
         Assert.False(avatar.GetComponent<Animator>().GetBool("Moving"));
         Near(new Vector3(8, 0, -6), A(1, 2).transform.position);
+
+        // A pushed avatar stops on its own player's centred stick while another player's stick moves.
+        A(2, 1).GetComponent<Rigidbody>().velocity = Vector3.right;
+        Hold(1, XboxAxis.LeftStickX, 1, 0.1f);
+        Assert.Equal(Vector3.zero, A(2, 1).GetComponent<Rigidbody>().velocity);
     }
 
     // Job 13: the right stick turns the avatar; its health bar and prompt stay on it.
