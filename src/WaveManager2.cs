@@ -16,6 +16,7 @@ public class WaveManager2 : Singleton<WaveManager2>
 
 	private int _currentNumberSWATSpawning;
 	private int _numberSWATAlive;
+	private int _numberSWATPending;
 	private Transform _transform;
 	private Job _timer;
 	private Job _increaseTimer;
@@ -99,7 +100,9 @@ public class WaveManager2 : Singleton<WaveManager2>
 			_timer = Tweener.Wait(_transform, timeBetweenSpawnCheck);
 			_timer.HasFinished += delegate 
 			{
-				_numberSWATAlive = GameObject.FindGameObjectsWithTag("SWAT").Length;
+				// Staggered spawns still pending count as alive, so a check that comes before they
+				// spawn does not queue them again.
+				_numberSWATAlive = GameObject.FindGameObjectsWithTag("SWAT").Length + _numberSWATPending;
 				
 				if (_numberSWATAlive < _currentNumberSWATSpawning)
 				{
@@ -109,11 +112,11 @@ public class WaveManager2 : Singleton<WaveManager2>
 
 					for (int i = 0; i < numSWATToSpawn; i++)
 					{
-						// Staggered spawns still pending are not counted alive, so a check that
-						// comes before they spawn can queue extra officers.
+						_numberSWATPending++;
 						Job swatStagger = Tweener.Wait(_transform, i * timeSWATSpawnStagger);
 						swatStagger.HasFinished += delegate 
 						{
+							_numberSWATPending--;
 							int randRotation = Random.Range(0, spawningPositions.Length);
 							GameObject objSpawned = Instantiate(SWATPrefab, spawningPositions[randRotation].position, spawningPositions[randRotation].localRotation) as GameObject;
 							objSpawned.GetComponent<SWATAvatar>().SetAlive(true);

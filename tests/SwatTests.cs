@@ -123,6 +123,13 @@ public class SwatTests
         Assert.Equal(new[] { 2, 3, 4, 4, 4 }, perCheck);
         Assert.InRange(times[0], 15f, 15.1f);
         Assert.Equal(waves.timeSWATSpawnStagger, times[1] - times[0], 1);
+
+        // Staggered longer than a check period: a check counts the spawns still pending and tops up only the rest.
+        World.Load("Exhibition1");
+        Find<WaveManager>().enabled = false;
+        Find<WaveManager2>().timeSWATSpawnStagger = 12f;
+        times = ShootOnSight(60f);
+        Assert.Equal(new[] { 5, 5, 15, 25, 27, 35, 37, 45, 47, 55, 57, 59 }, times.Select(t => (int)t).ToArray());
     }
 
     [Fact]
