@@ -140,11 +140,11 @@ public class Player {
             }
             else if (avatars[i].playerState == PlayerAvatar.PlayerState.COLLECTING)
             {
-                if (selectedAvatar.IsMale)
+                if (avatars[i].IsMale)
                 {
                     GUIImages[i].sprite = _playerManager.GUIMaleUnselected;
                 }
-                else if (!selectedAvatar.IsMale)
+                else if (!avatars[i].IsMale)
                 {
                     GUIImages[i].sprite = _playerManager.GUIFemaleUnselected;
                 }

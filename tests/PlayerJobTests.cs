@@ -245,6 +245,13 @@ public class PlayerJobTests
             Assert.Equal("P" + n + "_HUD_Char_Icon_2", P(n).GUIImages[1].tag);
         }
         Assert.Equal(4, Count("Chevron"));
+
+        // A player set up while its first avatar collects selects the second; each icon shows its own avatar.
+        A(1, 1).playerState = PlayerAvatar.PlayerState.COLLECTING;
+        Player player = new Player(1);
+        Assert.Same(A(1, 2), player.selectedAvatar);
+        Assert.Equal("GUIMaleUnselected", player.GUIImages[0].sprite.name);
+        Assert.Equal("GUIFemaleSelected", player.GUIImages[1].sprite.name);
     }
 
     // Job 12: the left stick moves the selected avatar; centred, it stops and FORCE_IDLE ends the walk.
