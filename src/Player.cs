@@ -956,8 +956,10 @@ public class Player {
         // One of the avatars is dead, just switch the chevron.
         else
         {
-            // The fire handlers are registered again before swapping. Each call adds another
-            // registration, which is one reason _TakeOverSWAT unregisters in a loop.
+            // The fire handlers are registered again before swapping, each once: any earlier
+            // registration is taken off first.
+            _eventManager.UnregisterControllerAxisMoveEvent(playerNumber, XboxAxis.LeftTrigger, _DoFireBullet);
+            _eventManager.UnregisterControllerAxisMoveEvent(playerNumber, XboxAxis.RightTrigger, _DoFireBullet);
             _eventManager.RegisterControllerAxisMoveEvent(playerNumber, XboxAxis.LeftTrigger, _DoFireBullet);
             _eventManager.RegisterControllerAxisMoveEvent(playerNumber, XboxAxis.RightTrigger, _DoFireBullet);
             _DoAvatarSwap(playerNumber, XboxButton.LeftBumper);
@@ -1012,8 +1014,7 @@ public class Player {
         _movement = controlledSWAT.transform.position;
 
         // Each handler is unregistered five times so that repeated registrations of the same
-        // handler, such as those added by ForceChevronSwap, are all removed. SWAT handlers are
-        // cleared too, in case of an earlier takeover.
+        // handler are all removed. SWAT handlers are cleared too, in case of an earlier takeover.
         for (int i = 0; i < 5; ++i)
         {
             _eventManager.UnregisterControllerButtonDownEvent(playerNumber, XboxButton.LeftBumper, _DoAvatarSwap);

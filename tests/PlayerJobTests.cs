@@ -370,7 +370,12 @@ public class PlayerJobTests
     public void BothAvatarsDeadThePlayerTakesOverAnOfficer()
     {
         World.Load("Exhibition1");
-        KillPlayer2();
+        // Forced swaps while one avatar is dead keep one fire handler, so the trigger after the takeover fires.
+        KillPlayer2(() =>
+        {
+            if (A(2, 1).playerState == PlayerAvatar.PlayerState.DEAD)
+                for (int i = 0; i < 8; i++) Singleton<EventManager>.Instance.NamedEventOccurred("FORCE_SWAP_2");
+        });
         World.Run(1.5f);
         SWATAvatar officer = P(2).controlledSWAT;
         Assert.NotNull(officer);
@@ -387,6 +392,7 @@ public class PlayerJobTests
         string before = World.Printed;
         Hold(2, XboxAxis.RightTrigger, 1, 1.1f);
         Assert.Equal(2, Count("sound playerShootClips", World.Printed.Substring(before.Length)));
+        Assert.Same(officer, P(2).controlledSWAT);
 
         XCI.SetAxis(1, XboxAxis.RightTrigger, 1);
         while (Stats().player1SWATKills == 0 && Time.time < 60) Host.Step();
