@@ -18,14 +18,13 @@ public class EventManager : Singleton<EventManager>
         public XboxButton button;
 
         /// <summary>
-        /// Unlike ControllerAndAxis, this constructor does not clamp. Register and Unregister clamp
-        /// before building the key, but the dispatch methods do not. A button registered for player
-        /// 7 is stored under player 4, so ControllerButtonIsDown(7, ...) finds nothing. Only
-        /// players 1 to 4 reach handlers.
+        /// Like ControllerAndAxis, this constructor clamps, so the dispatch methods find the key that
+        /// Register and Unregister stored: a button registered for player 7 is stored under player 4,
+        /// and ControllerButtonIsDown(7, ...) reaches it.
         /// </summary>
         public ControllerAndButton(int a_PlayerNumber, XboxButton a_Button)
         {
-            playerNumber = a_PlayerNumber;
+            playerNumber = Mathf.Clamp(a_PlayerNumber, 1, 4);
             button = a_Button;
         }
 
@@ -884,7 +883,7 @@ public class EventManager : Singleton<EventManager>
     /// <param name="button"></param>
     public void ControllerButtonIsDown(int playerNumber, XboxButton button)
     {
-        // The player number is not clamped here, so only 1 to 4 can match a registered key.
+        // The key clamps the player number; the handler gets the caller's unclamped number.
         ControllerAndButton key = new ControllerAndButton(playerNumber, button);
         ControllerButtonEventHandler controllerEvent = null;
         if (m_ControllerButtonDownEvents.TryGetValue(key, out controllerEvent))

@@ -76,7 +76,7 @@ public class PartsTests
         events.ControllerButtonIsDown(1, XboxButton.B);
         events.ControllerButtonIsDown(0, XboxButton.B);
         events.ControllerAxisHasMoved(4, XboxAxis.LeftStickY, 1f);
-        Assert.Equal(new[] { "low 1", "high 4" }, log);
+        Assert.Equal(new[] { "low 1", "low 0", "high 4" }, log);
 
         log.Clear();
         events.UnregisterControllerButtonDownEvent(-3, XboxButton.B, low);
