@@ -58,9 +58,9 @@ public class SWATScanningState : ABState {
                     RaycastHit hit;
                     if (Physics.Raycast(_bulletSpawnPoint.position, temp, out hit, 500.0f)) {
                         PlayerAvatar pa = hit.collider.GetComponent<PlayerAvatar>();
-                        // Any avatar blocking the ray counts, and the one recorded is the player
-                        // aimed at, with the distance to the hit.
-                        if (pa != null) {
+                        // Only a ray that reaches the player aimed at counts, with the distance to
+                        // the hit; an avatar in between hides it.
+                        if (pa == p) {
                             // Add throws on a duplicate key, so the same avatar twice in _players
                             // would fail here.
                             _seenPlayersAndDistances.Add(p, hit.distance);
