@@ -90,7 +90,12 @@ public class CircleMesh : MonoBehaviour
 
     private void _SetupMeshAndComponents()
     {
-        // A new Mesh and Material are created on every rebuild; earlier ones are not reused.
+        // A new Mesh and Material are created on every rebuild; the earlier ones are destroyed.
+        if (this.m_Mesh != null)
+        {
+            Destroy(this.m_Mesh);
+            Destroy(this.m_MeshRenderer.sharedMaterial);
+        }
         this.m_Mesh = new Mesh();
         this.m_Mesh.name = "CircleMesh";
 
