@@ -37,6 +37,7 @@ public class HealthSegment : MonoBehaviour
 
     public void RebuildMesh()
     {
+        if (this._mesh != null) Destroy(this._mesh);
         this._mesh = this._CreateMesh();
         GetComponent<MeshFilter>().mesh = this._mesh;
     }
