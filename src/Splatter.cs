@@ -24,6 +24,7 @@ public class Splatter : MonoBehaviour {
 		tempClearTexture.SetPixel(0,0,c);
 		tempClearTexture.Apply();
 		Graphics.Blit(tempClearTexture, renderTexture); 
+		Destroy(tempClearTexture);
 	}
 
 	/// <summary>
