@@ -139,16 +139,19 @@ public class PlayerAvatar : MonoBehaviour {
     }
     
     /// <summary>
-    /// Clears the interaction so a held A no longer does anything, even with the release handler
-    /// still registered.
+    /// Clears the interaction and its progress circle, and takes off the hold and release handlers,
+    /// so a held A no longer does anything.
     /// </summary>
     public void HideInteraction() {
         _interactionAvailable = false;
         _interaction = null;
         _interactionTimer = 0.0f;
+        if (scalerCircle != null) {
+            scalerCircle.transform.localScale = new Vector3(0, 0, 1.0f);
+        }
         interactionButton.SetActive(false);
         _eventManager.UnregisterControllerButtonHoldEvent(player.playerNumber, XboxCtrlrInput.XboxButton.A, _ButtonDown);
-        _eventManager.RegisterControllerButtonUpEvent(player.playerNumber, XboxCtrlrInput.XboxButton.A, _ButtonUp);
+        _eventManager.UnregisterControllerButtonUpEvent(player.playerNumber, XboxCtrlrInput.XboxButton.A, _ButtonUp);
     }
     
     /// <summary>
