@@ -29,8 +29,9 @@ public class DateTimeManager : MonoBehaviour
     private void GetDatetime()
     {
         this.time = DateTime.Now;
-        // Uses the system's local time and the current culture for the AM/PM marker.
-        this.text = this.time.ToString("dd/MM/yyy HH:mm tt");
+        // Uses the system's local time, on a 12-hour clock, and the current culture for the AM/PM
+        // marker.
+        this.text = this.time.ToString("dd/MM/yyy hh:mm tt");
     }
 
     private void UpdateDisplay()

@@ -236,10 +236,10 @@ public class MenuTests
     [Fact]
     public void ClockShowsTheDateAndTime()
     {
-        string before = DateTime.Now.ToString("dd/MM/yyy HH:mm tt");
+        string before = DateTime.Now.ToString("dd/MM/yyy hh:mm tt");
         World.Load("MainMenu1");
         World.Run(0.1f);
-        string after = DateTime.Now.ToString("dd/MM/yyy HH:mm tt");
+        string after = DateTime.Now.ToString("dd/MM/yyy hh:mm tt");
         string shown = GameObject.Find("Clock").GetComponent<Text>().text;
         Assert.True(shown == before || shown == after, shown);
         Assert.Contains("text Clock: " + shown, World.Printed);
