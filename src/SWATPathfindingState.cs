@@ -111,8 +111,8 @@ public class SWATPathfindingState : ABState {
     }
 
     /// <summary>
-    /// Path length to each player; dead ones map to -1. Where the path has at most one corner,
-    /// straight-line distance stands in.
+    /// Path length to each player; dead and unreachable ones map to -1. Where the path has one
+    /// corner, straight-line distance stands in.
     /// </summary>
     Dictionary<PlayerAvatar, float> _CalculateNavMeshPath() {
         Dictionary<PlayerAvatar, float> p = new Dictionary<PlayerAvatar, float>();
@@ -124,7 +124,10 @@ public class SWATPathfindingState : ABState {
                 NavMeshPath path = new NavMeshPath();
 
                 NavMesh.CalculatePath(_transform.position, avatar.transform.position, -1, path);
-                if (path.corners.Length <= 1) {
+                if (path.corners.Length == 0) {
+                    // No path at all: an unreachable player is passed over, as the dead are.
+                    p.Add(avatar, -1);
+                } else if (path.corners.Length <= 1) {
                     // 1 corner is same as start positio
                     p.Add(avatar, Vector3.Distance(_transform.position, avatar.transform.position));
                 } else {
