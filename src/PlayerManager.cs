@@ -70,10 +70,12 @@ public class PlayerManager : Singleton<PlayerManager> {
                 player.ResetMovement();
             }
 
-            // A player controlling a SWAT gets a second cooldown tick in the same frame when their
-            // avatar is also alive.
+            // A player controlling a SWAT gets its cooldown tick here only when the avatar is dead,
+            // so a living avatar's tick above is not repeated in the same frame.
             if (player.controlledSWAT != null) {
-                player.UpdateCooldown(Time.deltaTime);
+                if (player.selectedAvatar.playerState == PlayerAvatar.PlayerState.DEAD) {
+                    player.UpdateCooldown(Time.deltaTime);
+                }
 
                 if (XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickX, player.playerNumber) == 0 && XboxCtrlrInput.XCI.GetAxis(XboxCtrlrInput.XboxAxis.LeftStickY, player.playerNumber) == 0) {
                     player.controlledSWAT.GetComponent<Rigidbody>().velocity = Vector3.zero;
