@@ -79,8 +79,8 @@ public class PlayerAvatar : MonoBehaviour {
         Quaternion rot2 = Quaternion.AngleAxis((degreesShootRange / 2.0f), _transform.up);
         direction2 = rot2 * direction2; 
 
-        Debug.DrawLine(start, direction1, Color.white);
-        Debug.DrawLine(start, direction2, Color.white);
+        Debug.DrawLine(start, start + direction1, Color.white);
+        Debug.DrawLine(start, start + direction2, Color.white);
     }
 
     public float damageCooldownTimer;
