@@ -587,6 +587,7 @@ public class Player {
         _eventManager.UnregisterControllerAxisMoveEvent(playerNumber, XboxAxis.RightStickX, _DoJoystickRotation);
         _eventManager.UnregisterControllerAxisMoveEvent(playerNumber, XboxAxis.RightStickY, _DoJoystickRotation);
         _eventManager.UnregisterNamedEvent("FORCE_SWAP_" + playerNumber, ForceChevronSwap);
+        _eventManager.UnregisterNamedEvent("FORCE_IDLE_" + playerNumber, _DoIdle);
     }
 
     /// <summary>
