@@ -7,7 +7,7 @@ using XboxCtrlrInput;
 using Xunit;
 
 /// <summary>
-/// Menus and screens (jobs 1 to 7) through the example's scenes, the start program (issue 4), and the end
+/// Menus and screens through the example's scenes, the start program, and the end
 /// menu's award rules.
 /// </summary>
 public class MenuTests

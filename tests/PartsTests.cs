@@ -5,7 +5,7 @@ using XboxCtrlrInput;
 using Xunit;
 
 /// <summary>
-/// The parts the jobs rest on (jobs 22 to 28): EventManager, InputHandler, ObjectPooler, audio, visual helpers,
+/// The parts the game rests on: EventManager, InputHandler, ObjectPooler, audio, visual helpers,
 /// KillList and GameStats, driven through the stand-in's frame loop.
 /// </summary>
 public class PartsTests
@@ -39,7 +39,6 @@ public class PartsTests
         return new List<string>(log);
     }
 
-    // Job 22.
     [Fact]
     public void EventManagerRaisesKeyNamedPadAndAxisEvents()
     {
@@ -130,7 +129,6 @@ public class PartsTests
         Assert.True(events.isShiftDown);
     }
 
-    // Job 23.
     [Fact]
     public void InputHandlerForwardsKeysPadsAndAxesOnWindows()
     {
@@ -232,7 +230,6 @@ public class PartsTests
         return prefab;
     }
 
-    // Job 25.
     [Fact]
     public void ObjectPoolerSpawnsFromItsPoolAndTakesBack()
     {
@@ -298,7 +295,6 @@ public class PartsTests
         Assert.True(pooler.Spawn(bullet) != null);
     }
 
-    // Job 26.
     [Fact]
     public void AudioLoopsEachScenesMusicAndReusesStoppedSources()
     {
@@ -325,7 +321,6 @@ public class PartsTests
         Assert.True(siren.isPlaying && siren.clip == audio.attackHitClips[0]);
     }
 
-    // Job 27.
     [Fact]
     public void VisualHelpersDrawBuildAndTurn()
     {
@@ -387,7 +382,6 @@ public class PartsTests
         Assert.Contains("draw small on RT at (111, 15, 32, 32)", printed);
     }
 
-    // Job 28.
     [Fact]
     public void KillListDestroysListedObjectsAndGameStatsOutliveTheRound()
     {

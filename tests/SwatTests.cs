@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// SWAT officers in the example's round level (Exhibition1): waves (WaveManager2), AI, death, wave counting and
-/// SPAWN (jobs 18 to 21), then the rules they rest on. Officers see every avatar at its start position;
+/// SPAWN, then the rules they rest on. Officers see every avatar at its start position;
 /// a test that needs an officer out of sight adds a wall (a box collider, as a wall of the Unity level).
 /// Officers enter from the north (spawn points at z = 18), the avatars stand in columns at x = -8 and x = 8.
 /// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job, JobTimeline, Tweener and Singleton through the stand-in's frame loop (issue 3, job 24).
+/// Job, JobTimeline, Tweener and Singleton through the stand-in's frame loop.
 /// </summary>
 public class TweenTests
 {

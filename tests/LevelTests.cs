@@ -4,12 +4,12 @@ using XboxCtrlrInput;
 using Xunit;
 
 /// <summary>
-/// Jobs 8 to 17 (round, extraction, vault, players) in the example's level, driven by pad input, then the rules
+/// The round, extraction, vault and players in the example's level, driven by pad input, then the rules
 /// they rest on. Level layout (example/Level.cs): player n's avatar #1 at (-8, 0, 4n - 10), #2 at (8, 0, 4n - 10),
 /// all facing north, so a shot from player n flies at player n+1's avatar in the same column; the vault at the
 /// origin; vault countdown 5 s, game 40 s, money credited every 2 s after a 5 s delay.
 /// </summary>
-public class PlayerJobTests
+public class LevelTests
 {
     private static Player P(int n)
     {
@@ -126,8 +126,8 @@ public class PlayerJobTests
         foreach (string line in lines) Assert.Contains(line, World.Printed);
     }
 
-    // Job 8: vault countdown, crack, game countdown, extraction text, then EndMenu1 1 s after the last avatar (the
-    // money carried into it: job 9's test; the tutorial's end: the last test).
+    // Vault countdown, crack, game countdown, extraction text, then EndMenu1 1 s after the last avatar (the
+    // money carried into it: the extraction test; the tutorial's end: the last test).
     [Fact]
     public void RoundCountsDownOpensExtractionAndEndsOneSecondAfterTheLastAvatar()
     {
@@ -144,7 +144,7 @@ public class PlayerJobTests
         Assert.Equal(Seconds(last) + 1f, Seconds(end), 2);
     }
 
-    // Job 9: one point opens with its sounds; holding A in it escapes and swaps to the other avatar.
+    // One point opens with its sounds; holding A in it escapes and swaps to the other avatar.
     [Fact]
     public void ExtractionOpensOnePointAndHoldingAInItEscapesToTheOtherAvatar()
     {
@@ -183,7 +183,7 @@ public class PlayerJobTests
         Saw("scene: EndMenu1", "text P1 Money: $ " + money + " K");
     }
 
-    // Job 10: hold A at the vault to collect; the money texts rise; moving, turning or firing stops collecting.
+    // Hold A at the vault to collect; the money texts rise; moving, turning or firing stops collecting.
     [Fact]
     public void HoldingAAtTheVaultCollectsUntilTheAvatarMovesTurnsOrFires()
     {
@@ -223,7 +223,7 @@ public class PlayerJobTests
         }
     }
 
-    // Job 11: four players, each with the two avatars of its colour, a ring and its HUD icons.
+    // Four players, each with the two avatars of its colour, a ring and its HUD icons.
     [Fact]
     public void PlayersTakeTheAvatarsOfTheirColourWithRingAndIcons()
     {
@@ -254,7 +254,7 @@ public class PlayerJobTests
         Assert.Equal("GUIFemaleSelected", player.GUIImages[1].sprite.name);
     }
 
-    // Job 12: the left stick moves the selected avatar; centred, it stops and FORCE_IDLE ends the walk.
+    // The left stick moves the selected avatar; centred, it stops and FORCE_IDLE ends the walk.
     [Fact]
     public void LeftStickMovesTheAvatarAndACentredStickStopsIt()
     {
@@ -275,7 +275,7 @@ public class PlayerJobTests
         Assert.Equal(Vector3.zero, A(2, 1).GetComponent<Rigidbody>().velocity);
     }
 
-    // Job 13: the right stick turns the avatar; its health bar and prompt stay on it.
+    // The right stick turns the avatar; its health bar and prompt stay on it.
     [Fact]
     public void RightStickTurnsTheAvatar()
     {
@@ -289,7 +289,7 @@ public class PlayerJobTests
         Assert.Same(avatar.transform, avatar.interactionButton.transform.parent);
     }
 
-    // Job 14: a trigger pull fires a three-bullet burst in team colour, then the gun cools down for 1 s; bullets
+    // A trigger pull fires a three-bullet burst in team colour, then the gun cools down for 1 s; bullets
     // fly and end on a hit (player 1's shots at player 2) or expire after 1 s (player 4's shots hit nothing but an
     // open extraction point, which they pass).
     [Fact]
@@ -321,7 +321,7 @@ public class PlayerJobTests
             Assert.False(go.name == "Bullet(Clone)" && go.GetComponent<Bullet>().objectFiredFrom == A(4, 1).gameObject);
     }
 
-    // Job 15: a bumper tweens the ring to the other avatar and swaps the icons.
+    // A bumper tweens the ring to the other avatar and swaps the icons.
     [Fact]
     public void BumperSwapsToTheOtherAvatar()
     {
@@ -340,7 +340,7 @@ public class PlayerJobTests
         Near(new Vector3(-8, 0, -6), A(1, 1).transform.position);
     }
 
-    // Job 16: hits hide segments with a sound and splats; the last one kills: icon, sound, count, skull, hat, swap.
+    // Hits hide segments with a sound and splats; the last one kills: icon, sound, count, skull, hat, swap.
     [Fact]
     public void HitsTakeSegmentsAndTheLastKills()
     {
@@ -365,7 +365,7 @@ public class PlayerJobTests
         Assert.Same(A(2, 2), P(2).selectedAvatar);
     }
 
-    // Job 17: with both avatars dead the player drives a SWAT officer; when it dies another is handed over.
+    // With both avatars dead the player drives a SWAT officer; when it dies another is handed over.
     [Fact]
     public void BothAvatarsDeadThePlayerTakesOverAnOfficer()
     {
@@ -409,7 +409,7 @@ public class PlayerJobTests
         Assert.NotNull(Child(P(2).controlledSWAT.transform, "Chevron"));
     }
 
-    // The rules the jobs rest on.
+    // The rules the game rests on.
 
     // A killed avatar's player keeps half its money (rounded down) with one avatar left, nothing with none; the
     // rest goes to the killer's player.
