@@ -100,8 +100,8 @@ public class AudioManager : MonoBehaviour
                 return this._audioSources[i];
         }
 
-        var asGo = new GameObject("_audioSource");
-        var audioSource = asGo.AddComponent<AudioSource>();
+        var audioSourceObject = new GameObject("_audioSource");
+        var audioSource = audioSourceObject.AddComponent<AudioSource>();
         this._audioSources.Add(audioSource);
 
         return audioSource;

@@ -231,43 +231,43 @@ public class EndMenuManager : MonoBehaviour {
 	{
 	 swatKills = new int[] {player1SWATKills, player2SWATKills, player3SWATKills, player4SWATKills};
 
-		int HighPlayer = -1;
-		int secondPlayer = -1;
-		int highestPlayer = -1;
-		int killHolder = 0;
+		int leader = -1;
+		int secondLeader = -1;
+		int thirdLeader = -1;
+		int leadingValue = 0;
 
 
 		// Zero never beats the starting holder of 0, so a player needs at least one SWAT kill to
-		// lead. If everyone has zero, HighPlayer stays -1 and no Defender award is shown.
+		// lead. If everyone has zero, leader stays -1 and no Defender award is shown.
 		for(int i =0; i < 4; i++)
 		{
-			if(swatKills[i] > killHolder)
+			if(swatKills[i] > leadingValue)
 			{
-				killHolder = swatKills[i];
-				HighPlayer = i;
+				leadingValue = swatKills[i];
+				leader = i;
 				// A new leader clears any earlier ties, because those players now have fewer.
-				secondPlayer = -1;
-				highestPlayer = -1;
+				secondLeader = -1;
+				thirdLeader = -1;
 			}
-			else if((swatKills[i] > 0) && (swatKills[i] == killHolder))
+			else if((swatKills[i] > 0) && (swatKills[i] == leadingValue))
 			{
 				// Only three tied leaders can be held. A fourth equal value overwrites
-				// highestPlayer, so with {2,2,2,2} index 2 is dropped here and the all-equal check
+				// thirdLeader, so with {2,2,2,2} index 2 is dropped here and the all-equal check
 				// below brings it back.
-				if(secondPlayer != -1)
+				if(secondLeader != -1)
 				{
-					highestPlayer = i;
+					thirdLeader = i;
 				}
 				else
-					secondPlayer = i;
+					secondLeader = i;
 			}
 
 		}
 
-		if(HighPlayer >= 0)
+		if(leader >= 0)
 		{
 			// Covers a four-way tie, which the three tie slots cannot hold. It sits inside the
-			// HighPlayer check, so an all-zero result shows nothing.
+			// leader check, so an all-zero result shows nothing.
 			if(player1SWATKills == player2SWATKills && player1SWATKills == player3SWATKills && player1SWATKills == player4SWATKills)
 			{
 				p1DefenderAweard.SetActive(true);
@@ -278,19 +278,19 @@ public class EndMenuManager : MonoBehaviour {
 
 			// A player is marked if they hold any of the three slots. For {5,0,5,5} the slots are
 			// 0, 2 and 3, so players 1, 3 and 4 get the award.
-			if(HighPlayer == 0 || secondPlayer == 0 || highestPlayer == 0)
+			if(leader == 0 || secondLeader == 0 || thirdLeader == 0)
 			{
 				p1DefenderAweard.SetActive(true);
 			}
-			if(HighPlayer == 1 || secondPlayer == 1 || highestPlayer == 1)
+			if(leader == 1 || secondLeader == 1 || thirdLeader == 1)
 			{
 				p2DefenderAweard.SetActive(true);
 			}
-			if(HighPlayer == 2 || secondPlayer == 2 || highestPlayer == 2)
+			if(leader == 2 || secondLeader == 2 || thirdLeader == 2)
 			{
 				p3DefenderAweard.SetActive(true);
 			}
-			if(HighPlayer == 3 || secondPlayer == 3 || highestPlayer == 3)
+			if(leader == 3 || secondLeader == 3 || thirdLeader == 3)
 			{
 				p4DefenderAweard.SetActive(true);
 			}
@@ -301,36 +301,36 @@ public class EndMenuManager : MonoBehaviour {
 	{
 		playerKills = new int[] { player1Kills, player2Kills, player3Kills, player4Kills};
 		
-	   int HighPlayer = -1;
-	   int secondPlayer = -1;
-	   int highestPlayer = -1;
-	   int killHolder = 0;
+	   int leader = -1;
+	   int secondLeader = -1;
+	   int thirdLeader = -1;
+	   int leadingValue = 0;
 		
 		
 		// Same leader-and-ties scan as CheckSWATKills, applied to player kills for the Betrayer
 		// award.
 		for(int i =0; i < 4; i++)
 		{
-			if(playerKills[i] > killHolder)
+			if(playerKills[i] > leadingValue)
 			{
-				killHolder = playerKills[i];
-				HighPlayer = i;
-				secondPlayer = -1;
-				highestPlayer = -1;
+				leadingValue = playerKills[i];
+				leader = i;
+				secondLeader = -1;
+				thirdLeader = -1;
 			}
-			else if((playerKills[i] > 0) && (playerKills[i] == killHolder))
+			else if((playerKills[i] > 0) && (playerKills[i] == leadingValue))
 			{
-				if(secondPlayer != -1)
+				if(secondLeader != -1)
 				{
-					highestPlayer = i;
+					thirdLeader = i;
 				}
 				else
-					secondPlayer = i;
+					secondLeader = i;
 			}
 
 		}
 
-		if(HighPlayer >= 0)
+		if(leader >= 0)
 		{
 			if(player1Kills == player2Kills && player1Kills == player3Kills && player1Kills == player4Kills)
 			{
@@ -340,19 +340,19 @@ public class EndMenuManager : MonoBehaviour {
 				p4BetrayerAweard.SetActive(true);
 			}
 			
-			if(HighPlayer == 0 || secondPlayer == 0 || highestPlayer == 0)
+			if(leader == 0 || secondLeader == 0 || thirdLeader == 0)
 			{
 				p1BetrayerAweard.SetActive(true);
 			}
-			if(HighPlayer == 1 || secondPlayer == 1 || highestPlayer == 1)
+			if(leader == 1 || secondLeader == 1 || thirdLeader == 1)
 			{
 				p2BetrayerAweard.SetActive(true);
 			}
-			if(HighPlayer == 2 || secondPlayer == 2 || highestPlayer == 2)
+			if(leader == 2 || secondLeader == 2 || thirdLeader == 2)
 			{
 				p3BetrayerAweard.SetActive(true);
 			}
-			if(HighPlayer == 3 || secondPlayer == 3 || highestPlayer == 3)
+			if(leader == 3 || secondLeader == 3 || thirdLeader == 3)
 			{
 				p4BetrayerAweard.SetActive(true);
 			}
@@ -363,36 +363,36 @@ public class EndMenuManager : MonoBehaviour {
 	{
 		playerMoney = new int[] { player1Money, player2Money, player3Money, player4Money};
 		
-		int HighPlayer = -1;
-		int secondPlayer = -1;
-		int highestPlayer = -1;
-		int killHolder = 0;
+		int leader = -1;
+		int secondLeader = -1;
+		int thirdLeader = -1;
+		int leadingValue = 0;
 		
 		
 		// Same scan applied to money. A player with no money, or all players at zero, gets neither
 		// the Capitalist award nor the crown.
 		for(int i =0; i < 4; i++)
 		{
-			if(playerMoney[i] > killHolder)
+			if(playerMoney[i] > leadingValue)
 			{
-				killHolder = playerMoney[i];
-				HighPlayer = i;
-				secondPlayer = -1;
-				highestPlayer = -1;
+				leadingValue = playerMoney[i];
+				leader = i;
+				secondLeader = -1;
+				thirdLeader = -1;
 			}
-			else if((playerMoney[i] > 0) && (playerMoney[i] == killHolder))
+			else if((playerMoney[i] > 0) && (playerMoney[i] == leadingValue))
 			{
-				if(secondPlayer != -1)
+				if(secondLeader != -1)
 				{
-					highestPlayer = i;
+					thirdLeader = i;
 				}
 				else
-					secondPlayer = i;
+					secondLeader = i;
 			}
 
 		}
 
-		if(HighPlayer >= 0)
+		if(leader >= 0)
 		{
 			if(player1Money == player2Money && player1Money == player3Money && player1Money == player4Money)
 			{
@@ -407,22 +407,22 @@ public class EndMenuManager : MonoBehaviour {
 			}
 			
 			// The crown always goes with the Capitalist award, in a four-way tie too.
-			if(HighPlayer == 0 || secondPlayer == 0 || highestPlayer == 0)
+			if(leader == 0 || secondLeader == 0 || thirdLeader == 0)
 			{
 				p1CapatalistAweard.SetActive(true);
 				p1CrownImage.SetActive(true);
 			}
-			if(HighPlayer == 1 || secondPlayer == 1 || highestPlayer == 1)
+			if(leader == 1 || secondLeader == 1 || thirdLeader == 1)
 			{
 				p2CapatalistAweard.SetActive(true);
 				p2CrownImage.SetActive(true);
 			}
-			if(HighPlayer == 2 || secondPlayer == 2 || highestPlayer == 2)
+			if(leader == 2 || secondLeader == 2 || thirdLeader == 2)
 			{
 				p3CapatalistAweard.SetActive(true);
 				p3CrownImage.SetActive(true);
 			}
-			if(HighPlayer == 3 || secondPlayer == 3 || highestPlayer == 3)
+			if(leader == 3 || secondLeader == 3 || thirdLeader == 3)
 			{
 				p4CapatalistAweard.SetActive(true);
 				p4CrownImage.SetActive(true);

@@ -180,42 +180,42 @@ public class HealthBar : MonoBehaviour
             this._roundManager.playersAlive -= 1;
 
             // Handle vault money stealing from killed players.
-            var vaultMoneyChange = 1f;
+            var keptMoneyFactor = 1f;
             // NumberOfAliveAvatars is called after this avatar is marked DEAD. With one avatar
             // left the player keeps half; with none they keep nothing.
             if (this._avatar.player.NumberOfAliveAvatars() == 1)
             {
-                vaultMoneyChange = 0.5f;
+                keptMoneyFactor = 0.5f;
             }
             else if (this._avatar.player.NumberOfAliveAvatars() == 0)
             {
-                vaultMoneyChange = 0.0f;
+                keptMoneyFactor = 0.0f;
             }
 
-            // didDie is the amount taken: money minus the rounded kept share. Example: 7 money
+            // The amount taken is the money minus the rounded kept share. Example: 7 money
             // with factor 0.5 keeps ceil(3.5 - 0.5) = 3, so 4 is taken.
-            var didDie = 0f;
+            var moneyTaken = 0;
             switch (this._avatar.player.playerNumber)
             {
                 case 1:
-                    didDie = this._moneyManager.p1Money -
-                             Mathf.CeilToInt(this._moneyManager.p1Money * vaultMoneyChange - 0.5f);
-                    this._moneyManager.p1Money -= (int) didDie;
+                    moneyTaken = this._moneyManager.p1Money -
+                                 Mathf.CeilToInt(this._moneyManager.p1Money * keptMoneyFactor - 0.5f);
+                    this._moneyManager.p1Money -= moneyTaken;
                     break;
                 case 2:
-                    didDie = this._moneyManager.p2Money -
-                             Mathf.CeilToInt(this._moneyManager.p2Money * vaultMoneyChange - 0.5f);
-                    this._moneyManager.p2Money -= (int) didDie;
+                    moneyTaken = this._moneyManager.p2Money -
+                                 Mathf.CeilToInt(this._moneyManager.p2Money * keptMoneyFactor - 0.5f);
+                    this._moneyManager.p2Money -= moneyTaken;
                     break;
                 case 3:
-                    didDie = this._moneyManager.p3Money -
-                             Mathf.CeilToInt(this._moneyManager.p3Money * vaultMoneyChange - 0.5f);
-                    this._moneyManager.p3Money -= (int) didDie;
+                    moneyTaken = this._moneyManager.p3Money -
+                                 Mathf.CeilToInt(this._moneyManager.p3Money * keptMoneyFactor - 0.5f);
+                    this._moneyManager.p3Money -= moneyTaken;
                     break;
                 case 4:
-                    didDie = this._moneyManager.p4Money -
-                             Mathf.CeilToInt(this._moneyManager.p4Money * vaultMoneyChange - 0.5f);
-                    this._moneyManager.p4Money -= (int) didDie;
+                    moneyTaken = this._moneyManager.p4Money -
+                                 Mathf.CeilToInt(this._moneyManager.p4Money * keptMoneyFactor - 0.5f);
+                    this._moneyManager.p4Money -= moneyTaken;
                     break;
             }
 
@@ -223,38 +223,38 @@ public class HealthBar : MonoBehaviour
             // is simply removed.
             if (from != null)
             {
-                var amp = from.GetComponent<PlayerAvatar>();
-                if (amp != null)
+                var killerAvatar = from.GetComponent<PlayerAvatar>();
+                if (killerAvatar != null)
                 {
                     var stats = GameObject.FindGameObjectWithTag("GameStats").GetComponent<GameStats>();
-                    switch (amp.player.playerNumber)
+                    switch (killerAvatar.player.playerNumber)
                     {
                         case 1:
-                            this._moneyManager.p1Money += (int) didDie;
+                            this._moneyManager.p1Money += moneyTaken;
                             stats.player1Kills++;
                             break;
                         case 2:
-                            this._moneyManager.p2Money += (int) didDie;
+                            this._moneyManager.p2Money += moneyTaken;
                             stats.player2Kills++;
                             break;
                         case 3:
-                            this._moneyManager.p3Money += (int) didDie;
+                            this._moneyManager.p3Money += moneyTaken;
                             stats.player3Kills++;
                             break;
                         case 4:
-                            this._moneyManager.p4Money += (int) didDie;
+                            this._moneyManager.p4Money += moneyTaken;
                             stats.player4Kills++;
                             break;
                     }
                 }
             }
 
-            var eManager = Singleton<EventManager>.Instance;
+            var eventManager = Singleton<EventManager>.Instance;
 
             // Stop controllers from straight up queueing shots if dead.
-            eManager.UnregisterControllerAxisMoveEvent(this._avatar.player.playerNumber,
+            eventManager.UnregisterControllerAxisMoveEvent(this._avatar.player.playerNumber,
                 XboxCtrlrInput.XboxAxis.LeftTrigger, this._avatar.player._DoFireBullet);
-            eManager.UnregisterControllerAxisMoveEvent(this._avatar.player.playerNumber,
+            eventManager.UnregisterControllerAxisMoveEvent(this._avatar.player.playerNumber,
                 XboxCtrlrInput.XboxAxis.RightTrigger, this._avatar.player._DoFireBullet);
 
             var skull = Instantiate(this._playerManager.SkullNCrossbones,
@@ -280,7 +280,7 @@ public class HealthBar : MonoBehaviour
             var waitJob = Tweener.Wait(this._avatar.transform, this._avatar.deathSpriteFadeTime);
             waitJob.HasFinished += () =>
             {
-                eManager.NamedEventOccurred(
+                eventManager.NamedEventOccurred(
                     $"FORCE_SWAP_{this._avatar.player.playerNumber}");
             };
             waitJob.Execute();

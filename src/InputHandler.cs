@@ -156,34 +156,33 @@ public class InputHandler : Singleton<InputHandler> {
 
 	void _CheckControllerInputFixed() {
 		foreach(EventManager.ControllerAndAxis controller in m_EventManager.controllerAxes) {
-			float axisInput1 = XCI.GetAxis(controller.axis, controller.playerNumber);
+			float axisInput = XCI.GetAxis(controller.axis, controller.playerNumber);
 			// We need to test the other axis to ensure we're not looking at tiny analogue movements
-			float axisInput2;
+			float otherAxisInput;
 
 			switch(controller.axis) {
-			case XboxCtrlrInput.XboxAxis.LeftStickX: axisInput2 = XCI.GetAxis(XboxAxis.LeftStickY, controller.playerNumber); break;
-			case XboxCtrlrInput.XboxAxis.LeftStickY: axisInput2 = XCI.GetAxis(XboxAxis.LeftStickX, controller.playerNumber); break;
-			case XboxCtrlrInput.XboxAxis.RightStickX: axisInput2 = XCI.GetAxis(XboxAxis.RightStickY, controller.playerNumber); break;
-			case XboxCtrlrInput.XboxAxis.RightStickY: axisInput2 = XCI.GetAxis(XboxAxis.RightStickX, controller.playerNumber); break;
-			default: axisInput2 = 0; break;
+			case XboxCtrlrInput.XboxAxis.LeftStickX: otherAxisInput = XCI.GetAxis(XboxAxis.LeftStickY, controller.playerNumber); break;
+			case XboxCtrlrInput.XboxAxis.LeftStickY: otherAxisInput = XCI.GetAxis(XboxAxis.LeftStickX, controller.playerNumber); break;
+			case XboxCtrlrInput.XboxAxis.RightStickX: otherAxisInput = XCI.GetAxis(XboxAxis.RightStickY, controller.playerNumber); break;
+			case XboxCtrlrInput.XboxAxis.RightStickY: otherAxisInput = XCI.GetAxis(XboxAxis.RightStickX, controller.playerNumber); break;
+			default: otherAxisInput = 0; break;
 			}
 
-			// This is the squared length; only the case with a nonzero second axis takes its
-			// square root.
-			float vecLength = axisInput1 * axisInput1 + axisInput2 * axisInput2;
+			// Only the case with a nonzero second axis takes the square root.
+			float squaredLength = axisInput * axisInput + otherAxisInput * otherAxisInput;
 			float input;
 			// With a zero second axis the signed value is kept, so the negative branch of the
 			// check below still applies.
-			if(axisInput2 != 0)
-				input = Mathf.Sqrt(vecLength);
+			if(otherAxisInput != 0)
+				input = Mathf.Sqrt(squaredLength);
 			else
-				input = axisInput1;
+				input = axisInput;
 			// Example: sensitivity 0.3 with X 0.2 and Y 0.25 gives length about 0.32, so X is
 			// reported even though it is below 0.3 on its own.
 			if(input >= axisSensitivity || input <= -axisSensitivity) {
 				// The raw axis value is sent, not the combined length, so listeners keep direction
 				// and sign.
-				m_EventManager.ControllerAxisHasMoved(controller.playerNumber, controller.axis, axisInput1);
+				m_EventManager.ControllerAxisHasMoved(controller.playerNumber, controller.axis, axisInput);
 			} else {
 				if(controller.axis == XboxCtrlrInput.XboxAxis.LeftStickX || controller.axis == XboxCtrlrInput.XboxAxis.LeftStickY) {
 					// Only left-stick axes force an idle state, sent per player as "FORCE_IDLE_"

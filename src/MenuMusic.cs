@@ -13,6 +13,6 @@ public class MenuMusic : MonoBehaviour {
 	/// inspector.
 	/// </summary>
 	void Start () {
-		_audioManager.PlayLoopedClip (_audioManager.GetComponent<AudioManager> ().menuBackgroundMusic, Camera.main.transform.position, 1f);
+		_audioManager.PlayLoopedClip (_audioManager.menuBackgroundMusic, Camera.main.transform.position, 1f);
 	}
 }

@@ -90,7 +90,7 @@ public class Player {
                 avatars.Add(playerAvatar);
                 playerAvatar.player = this;
 
-                playerAvatar.transform.parent = Singleton<PlayerManager>.Instance.transform;
+                playerAvatar.transform.parent = _playerManager.transform;
                 playerAvatar.transform.name = "Player #" + playerNumber + " Avatar #" + counter;
                 counter++;
             }
@@ -334,8 +334,7 @@ public class Player {
 
                     TrailRenderer bulletTrail = copyBullet.transform.GetChild(0).GetComponent<TrailRenderer>();
                     // The trail gets its own copy of the ring material so it shares the team tint.
-                    Material tmpMaterial = new Material(_chevron.GetComponent<MeshRenderer>().sharedMaterial);
-                    bulletTrail.material = tmpMaterial;
+                    bulletTrail.material = new Material(_chevron.GetComponent<MeshRenderer>().sharedMaterial);
 
                     MeshRenderer bulletMeshRender = copyBullet.GetComponent<MeshRenderer>();
                     Material newMaterial = new Material(Shader.Find("Standard"));
@@ -830,9 +829,6 @@ public class Player {
         Vector3 forward = new Vector3(Camera.main.transform.forward.x, 0.0f, Camera.main.transform.forward.z).normalized;
         Vector3 right = new Vector3(forward.z, 0.0f, -forward.x).normalized;
 
-        Vector3 stickForward = (newAnalogValue * right + newAnalogValue * forward).normalized;
-        stickForward *= selectedAvatar.speed * Time.deltaTime;
-
         /////// IMPORTANT:
         // the value below is added to make sure that the joystick has actually been moved.
         Vector3 stickDirection = XCI.GetAxis(XboxAxis.RightStickX, playerNumber) * right + XCI.GetAxis(XboxAxis.RightStickY, playerNumber) * forward;
@@ -1001,12 +997,12 @@ public class Player {
         // MonoBehaviour.
         revengeGrow.HasFinished += delegate ()
         {
-            Job timer2 = Tweener.Wait(revenge.transform, 0.25f);
-            timer2.HasFinished += delegate ()
+            Job holdTimer = Tweener.Wait(revenge.transform, 0.25f);
+            holdTimer.HasFinished += delegate ()
             {
                 _playerManager.StartCoroutine(_FadeOutRevenge(revenge, _playerManager.revengeFadeTime));
             };
-            timer2.Execute();
+            holdTimer.Execute();
         };
         revengeGrow.Execute();
 

@@ -93,10 +93,10 @@ public class PlayerAvatar : MonoBehaviour {
 
             if (bullet.objectFiredFrom != null) {
                 // he shot himself!
-                PlayerAvatar pa = bullet.objectFiredFrom.GetComponent<PlayerAvatar>();
-                if (pa != null) {
+                PlayerAvatar shooter = bullet.objectFiredFrom.GetComponent<PlayerAvatar>();
+                if (shooter != null) {
                     // this gun was used is his control
-                    if (pa.player.avatars.Contains(this)) {
+                    if (shooter.player.avatars.Contains(this)) {
                         return;  // return !!!! Don't take damage :D
                     }
                     
@@ -107,7 +107,7 @@ public class PlayerAvatar : MonoBehaviour {
             _damageTimer = 0.0f;
             healthBar.TakeDamage(bullet.objectFiredFrom);
 
-            GameObject mesh = GameObject.Find("Ground");
+            GameObject ground = GameObject.Find("Ground");
 
             // Five splats placed 0 to 4 units along the bullet's flat heading, each jittered up to
             // 1.5 units on X and Z.
@@ -119,7 +119,7 @@ public class PlayerAvatar : MonoBehaviour {
                 // flipped X.
                 randomPos.Scale(new Vector3(-1, 1, 1));
                 randomPos += new Vector3(Random.Range(-1.5f, 1.5f), 0, Random.Range(-1.5f, 1.5f));
-                mesh.GetComponent<Splatter>().splat(randomPos, 0, -1, 1);
+                ground.GetComponent<Splatter>().splat(randomPos, 0, -1, 1);
             }
 
         }
@@ -161,10 +161,10 @@ public class PlayerAvatar : MonoBehaviour {
     void _ButtonDown(int playerNumber, XboxCtrlrInput.XboxButton button) {
     	if (_interactionAvailable && _interaction != null) {
             _interactionTimer = Mathf.MoveTowards(_interactionTimer, interactionTime, Time.deltaTime);
-            float temp = _interactionTimer / interactionTime;
-            temp = Ease.CIRC_OUT(temp);
+            float progress = _interactionTimer / interactionTime;
+            progress = Ease.CIRC_OUT(progress);
             if (scalerCircle != null) {
-                scalerCircle.transform.localScale = new Vector3(temp, temp, 1.0f);
+                scalerCircle.transform.localScale = new Vector3(progress, progress, 1.0f);
             }
 
             // Fires 0.7 seconds before the timer is full, so interactionTime should be above 0.7

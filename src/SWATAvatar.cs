@@ -107,7 +107,7 @@ public class SWATAvatar : MonoBehaviour
 				return;
 			}
 
-			GameObject go = GameObject.Find("Ground");
+			GameObject ground = GameObject.Find("Ground");
 
 			// Five splats are laid along the bullet's flat direction, one unit apart, each
 			// jittered by up to 1.5 units on X and Z.
@@ -125,7 +125,7 @@ public class SWATAvatar : MonoBehaviour
 
 				pos += new Vector3(UnityEngine.Random.Range(-1.5f, 1.5f), 0, UnityEngine.Random.Range(-1.5f, 1.5f));
 
-				go.GetComponent<Splatter>().splat(pos, 0, -1, 1.0f);
+				ground.GetComponent<Splatter>().splat(pos, 0, -1, 1.0f);
 			}
 
 			PlayerAvatar playerInBullet = otherBullet.objectFiredFrom.GetComponent<PlayerAvatar>();

@@ -33,9 +33,9 @@ public class SWATPathfindingState : ABState {
 
     void Start() {
         // Only players present at Start are tracked; avatars spawned later are never considered.
-        GameObject[] temp = GameObject.FindGameObjectsWithTag("Player");
-        foreach (GameObject g in temp) {
-            _players.Add(g.GetComponent<PlayerAvatar>());
+        GameObject[] playerAvatarObjects = GameObject.FindGameObjectsWithTag("Player");
+        foreach (GameObject playerAvatarObject in playerAvatarObjects) {
+            _players.Add(playerAvatarObject.GetComponent<PlayerAvatar>());
         }
 
         _finiteStateMachine = GetComponent<FiniteStateMachine>();
@@ -115,36 +115,36 @@ public class SWATPathfindingState : ABState {
     /// corner, straight-line distance stands in.
     /// </summary>
     Dictionary<PlayerAvatar, float> _CalculateNavMeshPath() {
-        Dictionary<PlayerAvatar, float> p = new Dictionary<PlayerAvatar, float>();
+        Dictionary<PlayerAvatar, float> distances = new Dictionary<PlayerAvatar, float>();
 
         foreach (PlayerAvatar avatar in _players) {
             if (avatar.playerState == PlayerAvatar.PlayerState.DEAD) {
-                p.Add(avatar, -1);
+                distances.Add(avatar, -1);
             } else {
                 NavMeshPath path = new NavMeshPath();
 
                 NavMesh.CalculatePath(_transform.position, avatar.transform.position, -1, path);
                 if (path.corners.Length == 0) {
                     // No path at all: an unreachable player is passed over, as the dead are.
-                    p.Add(avatar, -1);
+                    distances.Add(avatar, -1);
                 } else if (path.corners.Length <= 1) {
                     // 1 corner is same as start positio
-                    p.Add(avatar, Vector3.Distance(_transform.position, avatar.transform.position));
+                    distances.Add(avatar, Vector3.Distance(_transform.position, avatar.transform.position));
                 } else {
                     // everything else is the dotted line where corners are.
                     Vector3 prev = path.corners[0];
                     float distance = 0;
                     // Sums the corners as a polyline; the first step adds zero because prev starts
                     // at corners[0].
-                    foreach (Vector3 check in path.corners) {
-                        distance += Vector3.Distance(prev, check);
-                        prev = check;
+                    foreach (Vector3 corner in path.corners) {
+                        distance += Vector3.Distance(prev, corner);
+                        prev = corner;
                     }
-                    p.Add(avatar, distance);
+                    distances.Add(avatar, distance);
                 }
             }
         }
 
-        return p;
+        return distances;
     }
 }

@@ -34,9 +34,9 @@ public class SWATScanningState : ABState {
     void Start() {
         _finiteStateMachine = GetComponent<FiniteStateMachine>();
 
-        GameObject[] temp = GameObject.FindGameObjectsWithTag("Player");
-        for (int i = 0; i < temp.Length; i++) {
-            _players.Add(temp[i].GetComponent<PlayerAvatar>());
+        GameObject[] playerAvatarObjects = GameObject.FindGameObjectsWithTag("Player");
+        for (int i = 0; i < playerAvatarObjects.Length; i++) {
+            _players.Add(playerAvatarObjects[i].GetComponent<PlayerAvatar>());
         }
     }
 
@@ -45,22 +45,22 @@ public class SWATScanningState : ABState {
             // Dead or escaping players are never looked for.
             if (p.playerState != PlayerAvatar.PlayerState.DEAD && p.playerState != PlayerAvatar.PlayerState.ESCAPING) {
                 /***** **** Processing ***** *****/
-                Vector3 temp = p.transform.position - _bulletSpawnPoint.position;
+                Vector3 toPlayer = p.transform.position - _bulletSpawnPoint.position;
 
-                Vector3 projection = temp;
+                Vector3 projection = toPlayer;
                 projection.y = 0;
 
-                float angle = Vector3.Angle(temp, projection);
+                float angle = Vector3.Angle(toPlayer, projection);
                 // angle between enemy's height and his height is good!
 
                 if (angle < 180 && angle > -180) {
                     // now check that the raycast actually hits the PLAYER?
                     RaycastHit hit;
-                    if (Physics.Raycast(_bulletSpawnPoint.position, temp, out hit, 500.0f)) {
-                        PlayerAvatar pa = hit.collider.GetComponent<PlayerAvatar>();
+                    if (Physics.Raycast(_bulletSpawnPoint.position, toPlayer, out hit, 500.0f)) {
+                        PlayerAvatar hitAvatar = hit.collider.GetComponent<PlayerAvatar>();
                         // Only a ray that reaches the player aimed at counts, with the distance to
                         // the hit; an avatar in between hides it.
-                        if (pa == p) {
+                        if (hitAvatar == p) {
                             // Add throws on a duplicate key, so the same avatar twice in _players
                             // would fail here.
                             _seenPlayersAndDistances.Add(p, hit.distance);

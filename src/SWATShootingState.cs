@@ -55,28 +55,28 @@ public class SWATShootingState : ABState {
 
         RaycastHit hit;
         if (Physics.Raycast(_transform.position, direction, out hit, Mathf.Infinity, _layerMask)) {
-            PlayerAvatar pa = hit.transform.GetComponent<PlayerAvatar>();
+            PlayerAvatar hitAvatar = hit.transform.GetComponent<PlayerAvatar>();
             // The timer only advances while the ray hits something.
             _timer = Mathf.MoveTowards(_timer, timeBetweenShooting, Time.deltaTime);
 
-            if (pa != null && pa == target) {
+            if (hitAvatar != null && hitAvatar == target) {
                 Vector3 pos = t.position;
 
                 _transform.LookAt(pos);
                 if (_timer == timeBetweenShooting) {
                     // SHOOT!
-                    if (pa.playerState == PlayerAvatar.PlayerState.DEAD) {
+                    if (hitAvatar.playerState == PlayerAvatar.PlayerState.DEAD) {
                         _ChangeToPathfindingState();
                         return;
                     }
-                    GameObject temp = Instantiate(
+                    GameObject bullet = Instantiate(
 
                         bulletPrefab,
                         _spawnPoint.position,
                         _spawnPoint.rotation) as GameObject;
 
                     // Marks the shooter so the bullet skips this object.
-                    temp.GetComponent<Bullet>().objectFiredFrom = gameObject;
+                    bullet.GetComponent<Bullet>().objectFiredFrom = gameObject;
 
                     _timer = 0;
                 }

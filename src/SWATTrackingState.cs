@@ -28,10 +28,10 @@ public class SWATTrackingState : ABState {
     }
 
     void Start() {
-        GameObject[] temp = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] playerAvatarObjects = GameObject.FindGameObjectsWithTag("Player");
 
-        foreach (GameObject g in temp) {
-            _players.Add(g.GetComponent<PlayerAvatar>());
+        foreach (GameObject playerAvatarObject in playerAvatarObjects) {
+            _players.Add(playerAvatarObject.GetComponent<PlayerAvatar>());
         }
 
         _finiteStateMachine = GetComponent<FiniteStateMachine>();
@@ -88,31 +88,31 @@ public class SWATTrackingState : ABState {
     /// Same per-player path lengths as pathfinding; dead players are -1.
     /// </summary>
     Dictionary<PlayerAvatar, float> _CalculateNavMeshPath() {
-        Dictionary<PlayerAvatar, float> p = new Dictionary<PlayerAvatar, float>();
+        Dictionary<PlayerAvatar, float> distances = new Dictionary<PlayerAvatar, float>();
 
         foreach (PlayerAvatar avatar in _players) {
             if (avatar.playerState == PlayerAvatar.PlayerState.DEAD) {
-                p.Add(avatar, -1);
+                distances.Add(avatar, -1);
             } else {
                 NavMeshPath path = new NavMeshPath();
 
                 NavMesh.CalculatePath(_transform.position, avatar.transform.position, -1, path);
                 if (path.corners.Length <= 1) {
                     // 1 corner is same as start positio
-                    p.Add(avatar, Vector3.Distance(_transform.position, avatar.transform.position));
+                    distances.Add(avatar, Vector3.Distance(_transform.position, avatar.transform.position));
                 } else {
                     // everything else is the dotted line where corners are.
                     Vector3 prev = path.corners[0];
                     float distance = 0;
-                    foreach (Vector3 check in path.corners) {
-                        distance += Vector3.Distance(prev, check);
-                        prev = check;
+                    foreach (Vector3 corner in path.corners) {
+                        distance += Vector3.Distance(prev, corner);
+                        prev = corner;
                     }
-                    p.Add(avatar, distance);
+                    distances.Add(avatar, distance);
                 }
             }
         }
 
-        return p;
+        return distances;
     }
 }

@@ -47,17 +47,17 @@ public class WaveManager2 : Singleton<WaveManager2>
 				int waypointIndex = i;
 				GameObject objSpawned = Instantiate(SWATPrefab, spawningPositions[i].position, spawningPositions[i].localRotation) as GameObject;				
 				objSpawned.GetComponent<SWATAvatar>().SetAlive(true);
-				Job w = Tweener.Wait(objSpawned.transform, spawnDelay);
+				Job spawnWait = Tweener.Wait(objSpawned.transform, spawnDelay);
 				// During spawnDelay the new officer is frozen with its state machine and
 				// pathfinding off.
-				w.HasStarted += delegate
+				spawnWait.HasStarted += delegate
 				{
 					objSpawned.GetComponent<SWATPathfindingState>().enabled = false;
 					objSpawned.GetComponent<SWATScanningState>().enabled = false;
 					objSpawned.GetComponent<FiniteStateMachine>().enabled = false;
 					objSpawned.GetComponent<NavMeshAgent>().Stop();
 				};
-				w.HasFinished += delegate
+				spawnWait.HasFinished += delegate
 				{
 					objSpawned.GetComponent<SWATPathfindingState>().enabled = true;
 					objSpawned.GetComponent<SWATScanningState>().enabled = true;
@@ -69,7 +69,7 @@ public class WaveManager2 : Singleton<WaveManager2>
 					objSpawned.GetComponent<SWATPathfindingState>().enabled = false;
 					objSpawned.GetComponent<SWATPathfindingState>().enabled = true;
 				};
-				w.Execute();
+				spawnWait.Execute();
 			}
 
 			_numberSWATAlive = GameObject.FindGameObjectsWithTag("SWAT").Length;
@@ -117,8 +117,8 @@ public class WaveManager2 : Singleton<WaveManager2>
 						swatStagger.HasFinished += delegate 
 						{
 							_numberSWATPending--;
-							int randRotation = Random.Range(0, spawningPositions.Length);
-							GameObject objSpawned = Instantiate(SWATPrefab, spawningPositions[randRotation].position, spawningPositions[randRotation].localRotation) as GameObject;
+							int randomPositionIndex = Random.Range(0, spawningPositions.Length);
+							GameObject objSpawned = Instantiate(SWATPrefab, spawningPositions[randomPositionIndex].position, spawningPositions[randomPositionIndex].localRotation) as GameObject;
 							objSpawned.GetComponent<SWATAvatar>().SetAlive(true);
 						};
 						swatStagger.Execute();
