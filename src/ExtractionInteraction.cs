@@ -11,10 +11,6 @@ public class ExtractionInteraction : ABInteraction
 {
     private PlayerManager _playerManager;
 
-    public ExtractionInteraction()
-    {
-    }
-
     private void Awake()
     {
         this._playerManager = Singleton<PlayerManager>.Instance;
@@ -23,26 +19,26 @@ public class ExtractionInteraction : ABInteraction
 
     private void OnTriggerEnter(Collider other)
     {
-        var p = other.GetComponent<PlayerAvatar>();
+        var playerAvatar = other.GetComponent<PlayerAvatar>();
 
-        if (p == null)
+        if (playerAvatar == null)
             return;
 
         // Only the player's currently controlled avatar gets the prompt, so idle teammates walking
         // through do not show it.
-        if (p.player.selectedAvatar == p)
-            p.ShowInteraction(this);
+        if (playerAvatar.player.selectedAvatar == playerAvatar)
+            playerAvatar.ShowInteraction(this);
     }
 
     private void OnTriggerExit(Collider other)
     {
-        var p = other.GetComponent<PlayerAvatar>();
+        var playerAvatar = other.GetComponent<PlayerAvatar>();
 
-        if (p == null)
+        if (playerAvatar == null)
             return;
 
-        if (p.player.selectedAvatar == p)
-            p.HideInteraction();
+        if (playerAvatar.player.selectedAvatar == playerAvatar)
+            playerAvatar.HideInteraction();
     }
 
     /// <summary>
